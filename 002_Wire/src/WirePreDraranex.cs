@@ -1,0 +1,7 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using CsClassLib;
+
+namespace Wire
+{
+}
