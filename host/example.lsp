@@ -1,0 +1,5 @@
+(wire:encode-base64-sharp "线束 wire")
+(wire:decode-base64-sharp "z9/K+CB3aXJl")
+(wire:encode-base64-sharp-big5 "線束")
+(wire:encode-MD5-sharp "abc")
+(wire:erp-parse-xml "60" "97" "62" "120" "60" "47" "97" "62")

@@ -1,0 +1,94 @@
+// Stand-in for the CAD program's API (Autodesk.AutoCAD.ApplicationServices): only what Wire calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    public static class Application
+    {
+        private static readonly DocumentCollection _documents = new DocumentCollection();
+        private static readonly Dictionary<string, object> _systemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "CPROFILE", "<<Unnamed Profile>>" },
+            { "DWGPREFIX", Environment.CurrentDirectory + System.IO.Path.DirectorySeparatorChar },
+        };
+
+        public static DocumentCollection DocumentManager { get { return _documents; } }
+
+        /// <summary>Lines written by ShowAlertDialog go to standard output, prefixed so a reader sees them.</summary>
+        public static void ShowAlertDialog(string message) { Console.WriteLine("[alert] " + message); }
+
+        public static object GetSystemVariable(string name)
+        {
+            object value;
+            return _systemVariables.TryGetValue(name, out value) ? value : null;
+        }
+
+        public static void SetSystemVariable(string name, object value) { _systemVariables[name] = value; }
+
+        /// <summary>
+        /// Calls a Lisp function: the first value names it, the rest are its arguments. A registered
+        /// [LispFunction] is called; getvar and command are answered by the stand-in; any other name
+        /// gives null, as a failed call does.
+        /// </summary>
+        public static ResultBuffer Invoke(ResultBuffer args)
+        {
+            TypedValue[] values = args.AsArray();
+            if (values.Length == 0 || values[0].Value == null)
+                return null;
+            string name = values[0].Value.ToString();
+            ResultBuffer rest = new ResultBuffer(values.Skip(1).ToArray());
+            if (CommandRegistry.IsLispFunction(name))
+                return CommandRegistry.ToResultBuffer(CommandRegistry.CallLisp(name, rest));
+            switch (name.ToLowerInvariant())
+            {
+                case "getvar":
+                    return values.Length > 1 ? CommandRegistry.ToResultBuffer(GetSystemVariable(values[1].Value + "")) : null;
+                case "command":
+                    // Runs a registered command named in the first text; other commands of the
+                    // CAD program are only echoed.
+                    string[] tokens = values.Skip(1).Select(v => v.Value + "").ToArray();
+                    Console.WriteLine("[command] " + string.Join(" ", tokens));
+                    if (tokens.Length > 0 && CommandRegistry.IsCommand(tokens[0].TrimStart('_', '.')))
+                        CommandRegistry.RunCommand(tokens[0].TrimStart('_', '.'));
+                    return new ResultBuffer(new TypedValue((int)LispDataType.Nil));
+                default:
+                    return null;
+            }
+        }
+    }
+
+    public class DocumentCollection
+    {
+        private Document _active;
+
+        /// <summary>The open drawing; one is made on first use.</summary>
+        public Document MdiActiveDocument
+        {
+            get { return _active ?? (_active = new Document()); }
+            set { _active = value; }
+        }
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public static class Application
+    {
+        public static Core.DocumentCollection DocumentManager { get { return Core.Application.DocumentManager; } }
+        public static void ShowAlertDialog(string message) { Core.Application.ShowAlertDialog(message); }
+        public static object GetSystemVariable(string name) { return Core.Application.GetSystemVariable(name); }
+        public static void SetSystemVariable(string name, object value) { Core.Application.SetSystemVariable(name, value); }
+        public static DatabaseServices.ResultBuffer Invoke(DatabaseServices.ResultBuffer args) { return Core.Application.Invoke(args); }
+    }
+
+    public class Document
+    {
+        private readonly EditorInput.Editor _editor = new EditorInput.Editor();
+        public EditorInput.Editor Editor { get { return _editor; } }
+        public string Name { get; set; } = "Drawing1.dwg";
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the CAD program's API (Autodesk.AutoCAD.Geometry): only what Wire calls.
+using System.Collections.ObjectModel;
+
+namespace Autodesk.AutoCAD.Geometry
+{
+    public class Point3dCollection : Collection<Point3d>
+    {
+        public Point3dCollection()
+        {
+        }
+
+        public Point3dCollection(Point3d[] points)
+        {
+            foreach (Point3d p in points)
+                Add(p);
+        }
+    }
+}
