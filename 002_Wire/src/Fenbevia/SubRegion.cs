@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
+using Exception = System.Exception;
 
 
 namespace Fenbevia
@@ -451,7 +452,7 @@ namespace Fenbevia
                 {
                     // Creation failures are reported on the command line with registration
                     // commands, then rethrown, so no region query runs without the component.
-                    arrange = (pathLib.Arrange)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("EDCF7CA4-7FCA-43DE-8D57-6AC27728CBE3")));
+                    arrange = new pathLib.Arrange();
                     if (arrange == null)
                     {
                         throw new Exception("初始化区域组件失败");

@@ -17,6 +17,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         };
 
         public static DocumentCollection DocumentManager { get { return _documents; } }
+        public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
 
         /// <summary>Lines written by ShowAlertDialog go to standard output, prefixed so a reader sees them.</summary>
         public static void ShowAlertDialog(string message) { Console.WriteLine("[alert] " + message); }
@@ -65,6 +66,16 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
     {
         private Document _active;
 
+        /// <summary>Opens a drawing file of the stand-in's format, or a new drawing for null, as the active one.</summary>
+        public Document Open(string fileName)
+        {
+            Database db = new Database(fileName == null, false);
+            if (fileName != null)
+                db.ReadDwgFile(fileName, System.IO.FileShare.Read, true, null);
+            _active = new Document(db);
+            return _active;
+        }
+
         /// <summary>The open drawing; one is made on first use.</summary>
         public Document MdiActiveDocument
         {
@@ -85,10 +96,28 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static DatabaseServices.ResultBuffer Invoke(DatabaseServices.ResultBuffer args) { return Core.Application.Invoke(args); }
     }
 
+    /// <summary>An open drawing: its database and its editor.</summary>
     public class Document
     {
-        private readonly EditorInput.Editor _editor = new EditorInput.Editor();
+        private readonly EditorInput.Editor _editor;
+
+        public Document() : this(new Database(true, false)) { }
+
+        public Document(Database database)
+        {
+            Database = database;
+            _editor = new EditorInput.Editor(this);
+        }
+
+        public Database Database { get; private set; }
         public EditorInput.Editor Editor { get { return _editor; } }
-        public string Name { get; set; } = "Drawing1.dwg";
+        public DatabaseServices.TransactionManager TransactionManager { get { return Database.TransactionManager; } }
+        public string Name { get { return Database.Filename ?? "Drawing1.dwg"; } }
+        public DocumentLock LockDocument() { return new DocumentLock(); }
+    }
+
+    public sealed class DocumentLock : IDisposable
+    {
+        public void Dispose() { }
     }
 }
