@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
-using MathCommands;
 using Fenbevia;
 
 namespace Wire

@@ -6,12 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fenbevia;
-using Wire.JsonBean;
 using Autodesk.AutoCAD.Colors;
 using Newtonsoft.Json;
-using Fenbevia.Anything;
 using System.Windows.Forms;
-using Fenbevia.Forms;
 namespace Wire
 {
     public class AllShortCutPelvolio : AllShortCut

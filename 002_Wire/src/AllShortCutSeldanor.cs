@@ -4,10 +4,8 @@ using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Fenbevia;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
-using AtCommandLine;
 
 using PickfirstSelection = Autodesk.AutoCAD.EditorInput.PromptSelectionResult;
 

@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Fenbevia;
+using Exception = System.Exception;
 
 namespace Wire
 {
@@ -59,7 +60,7 @@ namespace Wire
             //遍历该位置所有的线，如果线数大于0
             if (curatable.Count > 0 && curatable[0].Keys.Contains("块名") && curatable[0]["块名"].Substring(0, 2) != "电线")
             {
-                Document doc = Application.DocumentManager.MdiActiveDocument;
+                var doc = Application.DocumentManager.MdiActiveDocument;
                 Database db = doc.Database;
                 var handles = _connector_handles();
                 var holes = CallLisp.GetSocketHole(handles);

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Fenbevia;
-using MathCommands;
 
 
 namespace Wire

@@ -11,8 +11,6 @@ using BCnd = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 using System.Windows.Forms;
 
-using rxcadcsBase;
-using AutoCADUtility;
 using Fenbevia;
 using System.Net;
 using System.Net.Security;

@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
 using System.Collections.Generic;
 using Fenbevia;
-using Pallas = Fenbevia.Pallas;
 
 namespace Wire
 {

@@ -24,6 +24,8 @@ namespace Wire
     {
         protected Point3d _shift;
         protected string _posit;
+        // The position code, read as gx by the subclasses.
+        public string gx { get { return _posit; } }
         protected List<WireFix> _wires;
 
         public string workCode { get; set; } //工序代号
@@ -408,6 +410,8 @@ namespace Wire
             foreach (StringPair wire in query)
             {
                 WireFix fix = new WireFix(wire, this._shift);
+                // The wire block named by the title content, as AllConnectorFix takes it, else 预装.
+                fix.blockName = this.tilesContent.Keys.Contains("电线块名") ? this.tilesContent["电线块名"] : "预装";
                 fix.colorDict = colorDict;
                 fix.curys = curys;
                 fix.Draw();

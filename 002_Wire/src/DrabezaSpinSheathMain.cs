@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.Colors;
 using Fenbevia;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
+using Exception = System.Exception;
 namespace Wire
 {
     /// <summary>

@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.Colors;
 
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
-using Autodesk.AutoCAD.GraphicsSystem;
 
 using Fenbevia;
 

@@ -6,8 +6,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Fenbevia;
-using Autodesk.AutoCAD.BoundaryRepresentation;
-using Autodesk.AutoCAD.GraphicsSystem;
 
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Windows;

@@ -142,7 +142,7 @@ namespace Wire
                 {
                     // Both real and virtual connectors at this position are looked up. Only the
                     // first match supplies the code and function.
-                    var iCont1 = sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "连接器", pos }) +
+                    var iCont1 = (sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "连接器", pos })) +
                     (sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "虚拟连接器", pos }));
                     if (iCont1.Count() > 0)
                     {

@@ -6,10 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fenbevia;
-using Wire.JsonBean;
 using Newtonsoft.Json;
 using Autodesk.AutoCAD.Colors;
-using Fenbevia.Forms;
 namespace Wire
 {
     /// <summary>

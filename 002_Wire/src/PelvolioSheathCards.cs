@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
 using System.Windows.Forms;
-using Pallas = Fenbevia.Pallas;
 using Fenbevia;
 
 namespace Wire

@@ -34,7 +34,7 @@ namespace Wire
             if (this.colorDict != null)
             {
                 // Uses its own copy of the colour table for parsing.
-                WireColor dict = new WireColor((WireColor)this.colorDict);
+                WireColor dict = new WireColor(this.colorDict);
                 for (int i = 0; i < wires.Count(); i++)
                 {
                     if (wires[i]["颜色"] != "")

@@ -282,7 +282,7 @@ namespace Wire
                 (pre as QuadafenBoardConnectorFix).allinfors = allinfors;
                 if (positPair.Keys.Contains("方向") && positPair["方向"] != "")
                 {
-                    pre.dic = positPair["方向"];
+                    (pre as QuadafenBoardConnectorFix).dic = positPair["方向"];
                 }
                 pre.Draw();
             }

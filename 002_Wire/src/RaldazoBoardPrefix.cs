@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.Geometry;
 using Fenbevia;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
-using DataProcess;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.Windows.Forms;
 

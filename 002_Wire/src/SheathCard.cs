@@ -9,8 +9,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 
 using Fenbevia;
-using static Fenbevia.Json;
-using static Fenbevia.Wqp;
 
 namespace Wire
 {

@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.EditorInput;
 
 using System.Data;
 using System.Data.OleDb;
-using Autodesk.AutoCAD.Internal;
 using Fenbevia;
 
 namespace Wire

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.Runtime;
 
 using Fenbevia;
 using acadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Exception = System.Exception;
 
 namespace Wire
 {

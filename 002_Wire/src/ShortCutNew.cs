@@ -411,7 +411,7 @@ namespace Wire
                     }
                     // Duplicates are removed before counting, so many wires on one branch still
                     // give one node; only a third distinct neighbour is an error.
-                    nodes = nodes.Uniq();
+                    nodes = StringList.Uniq(nodes);
                     if (nodes.Count > 2)
                     {
                         throw new SystemException("\n到达短路点" + shortDescrib["E1"] + "有三个不同的分支。");

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fenbevia;
-using Wire.JsonBean;
 using Autodesk.AutoCAD.Colors;
 
 namespace Wire

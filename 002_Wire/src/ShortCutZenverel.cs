@@ -14,6 +14,9 @@ namespace Wire
     /// </summary>
     public class ShortCutZenverel : ShortCut
     {
+        // ShortCut's text height and width factor, under the names this class reads them.
+        double wireText2 { get { return textheight; } }
+        double wireText1 { get { return textwidth; } }
         public StringTable hlbContent;
 
         protected Point3d _recstartpoint;

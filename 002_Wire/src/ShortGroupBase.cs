@@ -895,8 +895,7 @@ namespace Wire
             List<List<string>> AreaArrange = new List<List<string>>();
             try
             {
-                ShortGroupComLib.ShortGroupArrange weA = (ShortGroupComLib.ShortGroupArrange)
-                    Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B49859B7-5AC9-4608-92DB-08CB19B53272")));
+                ShortGroupComLib.ShortGroupArrange weA = new ShortGroupComLib.ShortGroupArrange();
                 if ( weA == null )
                 {
                     throw new Exception("初始化区域组件失败");

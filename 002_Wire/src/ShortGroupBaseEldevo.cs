@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using FenbeviaEntity = Fenbevia.EditEntity.EditEntity;
 using Fenbevia;
 using IApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using CadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;

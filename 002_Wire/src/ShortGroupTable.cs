@@ -8,7 +8,6 @@ using Layer = Autodesk.AutoCAD.DatabaseServices.LayerTableRecord;
 using Autodesk.AutoCAD.EditorInput;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.AutoCAD.PlottingServices;
 using Autodesk.AutoCAD.Windows;
 using Fenbevia;
 

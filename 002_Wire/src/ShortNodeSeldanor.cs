@@ -806,11 +806,11 @@ namespace Wire
                     {
                         // The original wire number is shown in place of the current one when
                         // present.
-                        infor = _wire_info/(new string[]{"原线号", "线种", "线径", "颜色","裁线长度"}.ToList());
+                        infor = _wire_info^(new string[]{"原线号", "线种", "线径", "颜色","裁线长度"}.ToList());
                     }
                     else
                     {
-                        infor = _wire_info/(new string[]{"线号", "线种", "线径", "颜色","裁线长度"}.ToList());
+                        infor = _wire_info^(new string[]{"线号", "线种", "线径", "颜色","裁线长度"}.ToList());
                     }
                 }
 

@@ -7,7 +7,6 @@ namespace Wire
     using Fenbevia;
     using Autodesk.AutoCAD.Windows;
     using WinForm = System.Windows.Forms;
-    using Autodesk.AutoCAD.Windows.Data;
     using Autodesk.AutoCAD.ApplicationServices;
 
     /// <summary>

@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using System.Collections.Generic;
 using System.Linq;
 using Fenbevia;
-using Fenbevia.Tools;
 
 namespace Wire
 {

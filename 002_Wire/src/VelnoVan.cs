@@ -18,7 +18,6 @@ using AcEd = Autodesk.AutoCAD.EditorInput;
 using AcAp = Autodesk.AutoCAD.ApplicationServices;
 using SInt = System.Int32;
 
-using Postgrel;
 using AA = Autodesk.AutoCAD.ApplicationServices;
 namespace Wire
 {

@@ -5,9 +5,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using Fenbevia;
-using cad_library;
-using MyControl;
-using geometry_help;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 
 namespace Wire

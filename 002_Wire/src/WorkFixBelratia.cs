@@ -5,10 +5,8 @@ using System.Linq.Expressions;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.Windows;
 using winform = System.Windows.Forms;
 using Fenbevia;
-using MathCommands;
 
 namespace Wire
 {

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Aspose.Cells;
 using System.Windows.Forms;
 using Fenbevia;
+using Exception = System.Exception;
 
 namespace Wire
 {

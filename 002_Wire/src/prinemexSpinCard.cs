@@ -10,6 +10,7 @@ using Aspose.Cells;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
+using Exception = System.Exception;
 
 namespace Wire
 {

@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using System.Windows.Forms;
+using Exception = System.Exception;
 
 namespace Wire
 {

@@ -155,8 +155,8 @@ namespace Wire
             spc.wireContent = wireContent;
             spc.tilesContent = tilesContent;
             spc.startPoint = startPoint;
-            ((spc as RaldazoSpinCards).spinConstruct = spinConstruct);
-            ((spc as RaldazoSpinCards).wireConstruct = wireConstruct);
+            (spc as RaldazoSpinCards).spinConstruct = spinConstruct;
+            (spc as RaldazoSpinCards).wireConstruct = wireConstruct;
             spc.Draw();
             SheathCards shc = new RaldazoSheathCards();
             shc.wireContent = wireContent;

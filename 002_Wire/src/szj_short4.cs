@@ -13,8 +13,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Newtonsoft.Json;
 using Fenbevia;
-using Fenbevia.Dagger;
-using Fenbevia.Database;
 
 namespace Wire
 {

@@ -72,7 +72,7 @@ namespace Wire
             {
                 var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Database db = doc.Database;
-                List<ObjectId> socket = this._connector_handles();
+                List<string> socket = this._connector_handles();
                 List<string> innfo = CallLisp.GetSocketHole(socket);
 
                 // Cleared so holes from an earlier draw are not reused.

@@ -34,7 +34,7 @@ namespace Wire.Tests
         [Fact]
         public void NoTextGivesTheArgumentsBackAndBadXmlThrows()
         {
-            Assert.Empty(Lisp.Call("wire:erp-parse-xml").AsArray());
+            Assert.Null(Lisp.Call("wire:erp-parse-xml"));
             Assert.Throws<XmlException>(() => Lisp.Call("wire:erp-parse-xml", Bytes("<a>")));
         }
     }

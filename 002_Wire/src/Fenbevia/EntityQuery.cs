@@ -9,7 +9,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Fenbevia
 {
-    public class EntityQuery
+    public static class EntityQuery
     {
         /// <summary>
         /// Takes the lower corner of the block definition's entities and moves it by the insertion
@@ -225,7 +225,7 @@ namespace Fenbevia
         /// All entities are opened for read in one transaction, and measuring must finish before it
         /// is disposed.
         /// </summary>
-        public static Point3d MinCorner( List<ObjectId> objects )
+        public static Point3d MinCorner( this List<ObjectId> objects )
         {
             Document document = Application.DocumentManager.MdiActiveDocument;
             Database database = document.Database;
@@ -271,7 +271,7 @@ namespace Fenbevia
         /// Works like MinCorner(List&lt;ObjectId&gt;) with maxima and shares the same failure
         /// rules.
         /// </summary>
-        public static Point3d MaxCorner( List<ObjectId> objects )
+        public static Point3d MaxCorner( this List<ObjectId> objects )
         {
             Document document = Application.DocumentManager.MdiActiveDocument;
             Database database = document.Database;

@@ -337,6 +337,14 @@ namespace Fenbevia
         }
 
         /// <summary>
+        /// 选择: the rows that match subPair, as operator ^ gives them.
+        /// </summary>
+        public StringTable findByStringPair(StringPair subPair)
+        {
+            return this ^ subPair;
+        }
+
+        /// <summary>
         /// 表的拼接
         /// </summary>
         /// <param name="table">表</param>

@@ -41,7 +41,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             if (values.Length == 0 || values[0].Value == null)
                 return null;
             string name = values[0].Value.ToString();
-            ResultBuffer rest = new ResultBuffer(values.Skip(1).ToArray());
+            // a function called without arguments gets null, as in the CAD program
+            ResultBuffer rest = values.Length > 1 ? new ResultBuffer(values.Skip(1).ToArray()) : null;
             if (CommandRegistry.IsLispFunction(name))
                 return CommandRegistry.ToResultBuffer(CommandRegistry.CallLisp(name, rest));
             switch (name.ToLowerInvariant())
@@ -94,6 +95,17 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static object GetSystemVariable(string name) { return Core.Application.GetSystemVariable(name); }
         public static void SetSystemVariable(string name, object value) { Core.Application.SetSystemVariable(name, value); }
         public static DatabaseServices.ResultBuffer Invoke(DatabaseServices.ResultBuffer args) { return Core.Application.Invoke(args); }
+
+        /// <summary>Shows the real window and goes on; the script drives it afterwards.</summary>
+        public static void ShowModelessDialog(System.Windows.Forms.Form form) { form.Show(); System.Windows.Forms.Application.DoEvents(); }
+
+        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form form) { return form.ShowDialog(); }
+    }
+
+    /// <summary>The drawing's window; the stand-in has none, so its handle is zero.</summary>
+    public class Window
+    {
+        public IntPtr Handle { get { return IntPtr.Zero; } }
     }
 
     /// <summary>An open drawing: its database and its editor.</summary>
@@ -114,6 +126,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public DatabaseServices.TransactionManager TransactionManager { get { return Database.TransactionManager; } }
         public string Name { get { return Database.Filename ?? "Drawing1.dwg"; } }
         public DocumentLock LockDocument() { return new DocumentLock(); }
+        public Window Window { get; } = new Window();
     }
 
     public sealed class DocumentLock : IDisposable

@@ -72,6 +72,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Erase() { Erase(true); }
         public virtual void Erase(bool erasing) { IsErased = erasing; }
         public void UpgradeOpen() { }
+        public void Close() { }
         public void DowngradeOpen() { }
         public void Dispose() { }
 
@@ -133,6 +134,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             LinetypeTableId = AddObject(new LinetypeTable(), ObjectId.Null);
             NamedObjectsDictionaryId = AddObject(new DBDictionary(), ObjectId.Null);
             Tablestyle = AddObject(new DBObject(), NamedObjectsDictionaryId);
+            GroupDictionaryId = ((DBDictionary)NamedObjectsDictionaryId.Target).SetAt("ACAD_GROUP", new DBDictionary());
             if (buildDefaultDrawing)
                 BuildDefaults();
         }
@@ -153,6 +155,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleTableId { get; private set; }
         public ObjectId LinetypeTableId { get; private set; }
         public ObjectId NamedObjectsDictionaryId { get; private set; }
+        public ObjectId GroupDictionaryId { get; private set; }
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
         public ObjectId Tablestyle { get; set; }
@@ -226,6 +229,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 def.AppendEntity(copy);
             }
             return def.ObjectId;
+        }
+
+        /// <summary>Defines a linetype by name; the stand-in draws no pattern, so the file is not read.</summary>
+        public void LoadLineTypeFile(string ltName, string fileName)
+        {
+            LinetypeTable lt = (LinetypeTable)LinetypeTableId.Target;
+            if (!lt.Has(ltName))
+                lt.Add(new LinetypeTableRecord { Name = ltName });
         }
 
         /// <summary>The base point of the drawing when it is inserted as a block.</summary>

@@ -53,8 +53,54 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    /// <summary>A filled area.</summary>
+    public enum HatchStyle { Normal = 0, Outer = 1, Ignore = 2 }
+    public enum HatchPatternType { UserDefined = 0, PreDefined = 1, CustomDefined = 2 }
+    [Flags]
+    public enum HatchLoopTypes { Default = 0, External = 1, Polyline = 2, Derived = 4, Textbox = 8, Outermost = 16 }
+
+    /// <summary>A filled area bounded by loops of curves; its extent is the extent of its loops.</summary>
     public class Hatch : Entity
     {
+        private List<ObjectId> _boundary = new List<ObjectId>();
+
+        public double Elevation { get; set; }
+        public HatchStyle HatchStyle { get; set; }
+        public double PatternAngle { get; set; }
+        public double PatternScale { get; set; } = 1;
+        public string PatternName { get; private set; } = "";
+        public HatchPatternType PatternType { get; private set; }
+        public bool Associative { get; set; }
+        public int NumberOfLoops { get; private set; }
+
+        public void SetHatchPattern(HatchPatternType patternType, string patternName)
+        {
+            PatternType = patternType;
+            PatternName = patternName;
+        }
+
+        public void AppendLoop(HatchLoopTypes loopType, ObjectIdCollection dbObjIds)
+        {
+            _boundary.AddRange(dbObjIds);
+            NumberOfLoops++;
+        }
+
+        public void EvaluateHatch(bool underEstimateNumLines) { }
+
+        protected override IEnumerable<Point3d> ExtentPoints()
+        {
+            foreach (ObjectId id in _boundary.Where(i => !i.IsNull && !i.IsErased))
+            {
+                Extents3d box = ((Entity)id.Target).GeometricExtents;
+                yield return box.MinPoint;
+                yield return box.MaxPoint;
+            }
+        }
+
+        public override object Clone()
+        {
+            Hatch copy = (Hatch)base.Clone();
+            copy._boundary = new List<ObjectId>(_boundary);
+            return copy;
+        }
     }
 }

@@ -26,6 +26,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleId { get; set; }
         public TextHorizontalMode HorizontalMode { get; set; }
         public TextVerticalMode VerticalMode { get; set; }
+        public bool IsMirroredInX { get; set; }
+        public bool IsMirroredInY { get; set; }
         public Point3d AlignmentPoint { get; set; }
         public bool IsDefaultAlignment { get { return HorizontalMode == TextHorizontalMode.TextLeft && VerticalMode == TextVerticalMode.TextBase; } }
 

@@ -73,7 +73,7 @@ namespace Autodesk.AutoCAD.EditorInput
             if (answer.Length == 0)
                 return options.Keywords.Default == null
                     ? new PromptResult(options.AllowNone ? PromptStatus.None : PromptStatus.Error, "")
-                    : new PromptResult(PromptStatus.OK, options.Keywords.Default.GlobalName);
+                    : new PromptResult(PromptStatus.OK, options.Keywords.Default);
             Keyword match = options.Keywords.FirstOrDefault(k =>
                 string.Equals(k.GlobalName, answer, StringComparison.OrdinalIgnoreCase) || string.Equals(k.LocalName, answer, StringComparison.OrdinalIgnoreCase));
             return match == null ? new PromptResult(PromptStatus.Error, answer) : new PromptResult(PromptStatus.OK, match.GlobalName);

@@ -62,7 +62,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class KeywordCollection : Collection<Keyword>
     {
-        public Keyword Default { get; set; }
+        /// <summary>The global name of the keyword that Enter chooses.</summary>
+        public string Default { get; set; }
         public void Add(string globalName) { Add(globalName, globalName, globalName); }
         public void Add(string globalName, string localName) { Add(globalName, localName, localName); }
         public void Add(string globalName, string localName, string displayName)
