@@ -181,7 +181,8 @@ namespace Wire
 
         /// <summary>
         /// Merges a sheathed or twisted group into one row. Colours are joined by "&amp;" and
-        /// diameters by "+", in descending diameter order, and the cut length is the largest one.
+        /// diameters by "+", in descending diameter order, and the cut length, which is also the
+        /// quantity summed, is the largest one.
         /// The first row after sorting supplies every other field. The group must not be empty,
         /// because mergeWires[0] is read.
         /// </summary>
@@ -291,9 +292,11 @@ namespace Wire
             result.Remove("颜色");
             result.Remove("线径");
             result.Remove("裁线长度");
+            result.Remove("数量");
             result.Add("颜色", color);
             result.Add("线径", dia);
             result.Add("裁线长度", length);
+            result.Add("数量", length);
 
             return result;
         }
@@ -493,7 +496,7 @@ namespace Wire
                 nums = piece.Select(p => p["端子序号"]).ToList();
                 if (nums.Count > nums.Distinct().Count())
                 {
-                    editor.WriteMessage("\n" + "在位置" + piece[0]["位置"] + "级联端子编组" + piece[0]["端子组号"] + "中有两根电线占用了同一序号位置的级联端子", "请检查");
+                    editor.WriteMessage("\n" + "在位置" + piece[0]["位置"] + "级联端子编组" + piece[0]["端子组号"] + "中有两根电线占用了同一序号位置的级联端子, 请检查。");
                 }
 
                 StringPair tempPair = new StringPair();
@@ -622,12 +625,12 @@ namespace Wire
                 {
                     return p.Keys.Contains("位置") && posCode.Keys.Contains(p["位置"]) && posCode[p["位置"]] == p["对应簧片"];
                 });
-
-                wireContent.RemoveAll(p =>
-                {
-                    return p.Keys.Contains("级联") && !string.IsNullOrEmpty(p["级联"]) && (p["级联"].Split('-').Count() == 3);
-                });
             }
+
+            wireContent.RemoveAll(p =>
+            {
+                return p.Keys.Contains("级联") && !string.IsNullOrEmpty(p["级联"]) && (p["级联"].Split('-').Count() == 3);
+            });
 
             //还要删除所有集中在同一个孔位的条目
             StringTable tempContent = new StringTable();

@@ -13,6 +13,7 @@ namespace Wire
 
         public SwitchConfig()
         {
+            _configs.Name = "listConfig";
             _configs.Dock = DockStyle.Fill;
             _configs.SelectedIndexChanged += (s, e) => Current = _configs.SelectedItem as string;
             Controls.Add(_configs);
