@@ -401,7 +401,12 @@ namespace Wire
                     {
                         throw new System.SystemException("授权码参数不能为空！");
                     }
-                    String host = "http://tysbgpu.market.alicloudapi.com";
+                    // The OCR service: the host setting wire-ocr-host, else the cloud service.
+                    String host = HostApplicationServices.Current.GetEnvironmentVariable("wire-ocr-host");
+                    if (string.IsNullOrEmpty(host))
+                    {
+                        host = "http://tysbgpu.market.alicloudapi.com";
+                    }
                     String path = "/api/predict/ocr_general";
                     String method = "POST";
                     String image = Convert.ToBase64String(System.IO.File.ReadAllBytes(filepath));
@@ -447,9 +452,11 @@ namespace Wire
                         httpResponse = (HttpWebResponse)ex.Response;
                     }
                     {
-                        Stream st = httpResponse.GetResponseStream();
-                        StreamReader reader = new StreamReader(st, Encoding.GetEncoding("utf-8"));
-                        currentresult = reader.ReadToEnd();
+                        // Closing the answer frees its connection: unclosed, the third call to one host waits for a free one.
+                        using (StreamReader reader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding("utf-8")))
+                        {
+                            currentresult = reader.ReadToEnd();
+                        }
                         Newtonsoft.Json.Linq.JObject jo = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(currentresult);
                         List<Dictionary<string, string>> resultlist = new List<Dictionary<string, string>>();
                         if ((bool)jo["success"])
@@ -478,9 +485,8 @@ namespace Wire
                             {
                                 result.Add(new TypedValue((int)LispDataType.ListBegin));
                                 result.Add(new TypedValue((int)LispDataType.Text, kvp.Key));
-                                result.Add(new TypedValue((int)LispDataType.DottedPair));
                                 result.Add(new TypedValue((int)LispDataType.Text, kvp.Value));
-                                result.Add(new TypedValue((int)LispDataType.ListEnd));
+                                result.Add(new TypedValue((int)LispDataType.DottedPair));
                             }
                             result.Add(new TypedValue((int)LispDataType.ListEnd));
                         }
