@@ -1,0 +1,3 @@
+sharp-gzyz
+all
+all

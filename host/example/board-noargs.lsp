@@ -1,0 +1,2 @@
+(wire:sharp-board-prefix)
+(wire:sharp-board-prefix-download)
