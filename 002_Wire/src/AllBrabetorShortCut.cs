@@ -452,10 +452,10 @@ namespace Wire
                 cuts.Pack();
 
             }
-            catch (System.SystemException ex)
+            catch (System.Exception ex)
             {
-                // Only SystemException is caught and reported. In either case the input buffer is
-                // returned unchanged to the Lisp caller.
+                // Any failure, the refusal above too, is reported. In either case the input buffer
+                // is returned unchanged to the Lisp caller.
                 MessageBox.Show("应用程序发生异常:" + ex.Message);
             }
             return resbuf;

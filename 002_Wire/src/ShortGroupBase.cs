@@ -777,9 +777,9 @@ namespace Wire
                     {
                         foreach ( var decorator in trips_contains_wire )
                         {
-                            // The first linking entry that touches either end of the break edge
+                            // The first linking entry that joins both ends of the break edge
                             // supplies the wire to cut. Later matches are ignored.
-                            if ( decorator.FindAll(p => p == one_break[0] || p == one_break[1]).Count() >= 1 )
+                            if ( decorator.FindAll(p => p == one_break[0] || p == one_break[1]).Count() >= 2 )
                             {
                                 var last_visited = decorator.Last();
                                 BrokenLoops.Add(last_visited);

@@ -67,13 +67,12 @@ namespace Wire
                         {
                             double jyl2 = 0; //加大余量2
                             {
-                                // sbfc is declared outside the loop, so a wire with no match in
-                                // the cutting table keeps the cut length of the previous matched
-                                // wire, or 0 if none matched yet.
+                                // A wire with no match in the cutting table gets the cut length 0.
                                 StringTable findTable = new StringTable();
                                 StringPair finds = new StringPair();
                                 foreach (StringPair group in wireContent)
                                 {
+                                    sbfc = 0;
                                     //替换线束中的裁线长度
                                     if (group.Keys.Contains("线号") && group["线号"] != "")
                                     {

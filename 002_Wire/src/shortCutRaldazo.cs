@@ -104,7 +104,7 @@ namespace Wire
                 // The overlap wire only gets a prefix when this splice is at either end of its
                 // route. The prefix is the wire table's cut length, then the rounded own length,
                 // e.g. "350" and "12.6" give "350-13".
-                if (shortDescrib["搭接"] == sideWire["线号"])
+                if (shortDescrib.Keys.Contains("搭接") && shortDescrib["搭接"] == sideWire["线号"])
                 {
                     if (pos == throughs.First() || pos == throughs.Last())
                     {
