@@ -1,0 +1,7 @@
+(wire:sharp-regexp-group "AB-123" "([A-Z]+)-(\\d+)")
+(wire:sharp-regexp-group "xyz" "([A-Z]+)-(\\d+)")
+(wire:sharp-regexp-group "AB-123")
+(wire:sharp-regexp-group "AB-123" 5 "(\\d+)")
+(wire:sharp-regexp-group "a" "b" "c")
+(wire:sharp-regexp-group)
+(wire:sharp-regexp-group "线号45A" "线号(\\d+)([A-Z])")
