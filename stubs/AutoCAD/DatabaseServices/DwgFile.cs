@@ -40,6 +40,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             BlockTable bt = (BlockTable)db.BlockTableId.Target;
             List<JObject> blocks = (root["blocks"] as JArray ?? new JArray()).OfType<JObject>().ToList();
+            // the file's handles stay theirs: what is made while reading (attributes) takes handles above them
+            foreach (JObject e in blocks.SelectMany(b => (b["entities"] as JArray ?? new JArray()).OfType<JObject>()).Where(e => e["handle"] != null))
+                db.ReserveHandle(Convert.ToInt64((string)e["handle"], 16));
             // definitions first, so that inserts find them by name
             foreach (JObject block in blocks)
             {
