@@ -55,11 +55,8 @@ namespace Wire
                         throw new Exception("护套线线号:" + sheathWire["线号"] + "与其它护套线方向不一致，请检查...");
                     }
                 }
-                // remainWires and unprocessed refer to the same table here, so the Clear on the
-                // next line empties both. The loop then exits after the first pass and skips the
-                // leftover check.
                 remainWires = unprocessed;
-                unprocessed.Clear();
+                unprocessed = new StringTable();
             }
             if (remainWires.Count != 0)
             {

@@ -68,9 +68,7 @@ namespace Wire
                     w.Add("裁线长度1", w["裁线长度"]);
                     w.Add("裁线长度2", w["裁线长度"]);
                 }
-                // This checks for "构成号1"/"构成号2" but adds "单支构成号1"/"单支构成号2", so the guard never
-                // sees the keys it adds.
-                if (w.Keys.Contains("构成号") && !w.Keys.Contains("构成号1") && !w.Keys.Contains("构成号2"))
+                if (w.Keys.Contains("构成号") && !w.Keys.Contains("单支构成号1") && !w.Keys.Contains("单支构成号2"))
                 {
                     w.Add("单支构成号1", w["构成号"]);
                     w.Add("单支构成号2", w["构成号"]);
