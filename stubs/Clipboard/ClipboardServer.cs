@@ -5,73 +5,45 @@
 // closing with nothing sent.
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
 namespace Stubs
 {
-    public class ClipboardServer
+    public class ClipboardServer : TcpStub
     {
         public const string Command = "ClipFetch";
-        private TcpListener _listener;
         private string _drawingFile;
-
-        public int Port { get; private set; }
 
         /// <summary>Listens on 127.0.0.1 (port 0: a free one) and serves the file, read anew for each fetch. Returns the port.</summary>
         public int Start(int port, string drawingFile)
         {
             _drawingFile = drawingFile;
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            new Thread(Accept) { IsBackground = true }.Start(_listener);
-            return Port;
+            return Listen(port);
         }
 
-        public void Stop()
+        protected override void Serve(TcpClient connection)
         {
-            if (_listener != null)
-                _listener.Stop();
-            _listener = null;
-        }
-
-        private void Accept(object listener)
-        {
-            while (true)
+            Socket client = connection.Client;
+            try
             {
-                Socket client;
-                try { client = ((TcpListener)listener).AcceptSocket(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(Serve, client);
+                client.ReceiveTimeout = 5000;
+                byte[] command = new byte[Command.Length];
+                int read = 0, n;
+                // Read until the command is whole, or what came cannot begin it.
+                string text = "";
+                while (text.Length < Command.Length && Command.StartsWith(text) && (n = client.Receive(command, read, command.Length - read, SocketFlags.None)) > 0)
+                    text = Encoding.ASCII.GetString(command, 0, read += n);
+                bool fetch = text == Command && File.Exists(_drawingFile);
+                Console.WriteLine("\"" + text + "\" -> " + (fetch ? new FileInfo(_drawingFile).Length + " bytes" : "nothing"));
+                if (fetch)
+                    client.Send(File.ReadAllBytes(_drawingFile));
+                client.Shutdown(SocketShutdown.Send);
             }
-        }
-
-        private void Serve(object state)
-        {
-            using (Socket client = (Socket)state)
+            catch (Exception e)
             {
-                try
-                {
-                    client.ReceiveTimeout = 5000;
-                    byte[] command = new byte[Command.Length];
-                    int read = 0, n;
-                    // Read until the command is whole, or what came cannot begin it.
-                    string text = "";
-                    while (text.Length < Command.Length && Command.StartsWith(text) && (n = client.Receive(command, read, command.Length - read, SocketFlags.None)) > 0)
-                        text = Encoding.ASCII.GetString(command, 0, read += n);
-                    bool fetch = text == Command && File.Exists(_drawingFile);
-                    Console.WriteLine("\"" + text + "\" -> " + (fetch ? new FileInfo(_drawingFile).Length + " bytes" : "nothing"));
-                    if (fetch)
-                        client.Send(File.ReadAllBytes(_drawingFile));
-                    client.Shutdown(SocketShutdown.Send);
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("; " + e.GetType().Name + ": " + e.Message);
-                }
+                Console.WriteLine("; " + e.GetType().Name + ": " + e.Message);
             }
         }
 

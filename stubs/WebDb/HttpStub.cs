@@ -4,10 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace Stubs
 {
@@ -20,83 +18,54 @@ namespace Stubs
         public byte[] Body;
     }
 
-    public abstract class HttpStub
+    public abstract class HttpStub : TcpStub
     {
-        private TcpListener _listener;
-
-        public int Port { get; private set; }
-
         /// <summary>Listens on 127.0.0.1; port 0 takes a free one. Returns the port.</summary>
         public int Start(int port = 0)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            new Thread(Accept) { IsBackground = true }.Start(_listener);
-            return Port;
-        }
-
-        public void Stop()
-        {
-            if (_listener != null)
-                _listener.Stop();
-            _listener = null;
+            return Listen(port);
         }
 
         /// <summary>The status code and the body of the answer to a request.</summary>
         protected abstract int Answer(HttpRequest request, out string contentType, out byte[] body);
 
-        private void Accept(object listener)
+        protected override void Serve(TcpClient client)
         {
-            while (true)
+            try
             {
-                TcpClient client;
-                try { client = ((TcpListener)listener).AcceptTcpClient(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(Handle, client);
+                client.ReceiveTimeout = 10000;
+                NetworkStream stream = client.GetStream();
+                HttpRequest request = new HttpRequest();
+                string[] start = ReadLine(stream).Split(' ');
+                if (start.Length != 3)
+                    return;
+                request.Method = start[0];
+                request.Target = start[1];
+                for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+                {
+                    int colon = line.IndexOf(':');
+                    if (colon > 0)
+                        request.Headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+                }
+                string value;
+                if (request.Headers.TryGetValue("Expect", out value) && value.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+                    Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
+                int length = request.Headers.TryGetValue("Content-Length", out value) ? int.Parse(value) : 0;
+                request.Body = new byte[length];
+                for (int read = 0, n; read < length; read += n)
+                    if ((n = stream.Read(request.Body, read, length - read)) == 0)
+                        throw new EndOfStreamException();
+                string contentType;
+                byte[] body;
+                int status = Answer(request, out contentType, out body);
+                string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : status == 401 ? " Unauthorized" : status == 404 ? " Not Found" : " Bad Request") + "\r\nContent-Type: " + contentType +
+                    "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+                Write(stream, Encoding.ASCII.GetBytes(head));
+                Write(stream, body);
             }
-        }
-
-        private void Handle(object state)
-        {
-            using (TcpClient client = (TcpClient)state)
+            catch (Exception e)
             {
-                try
-                {
-                    client.ReceiveTimeout = 10000;
-                    NetworkStream stream = client.GetStream();
-                    HttpRequest request = new HttpRequest();
-                    string[] start = ReadLine(stream).Split(' ');
-                    if (start.Length != 3)
-                        return;
-                    request.Method = start[0];
-                    request.Target = start[1];
-                    for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
-                    {
-                        int colon = line.IndexOf(':');
-                        if (colon > 0)
-                            request.Headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
-                    }
-                    string value;
-                    if (request.Headers.TryGetValue("Expect", out value) && value.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-                        Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
-                    int length = request.Headers.TryGetValue("Content-Length", out value) ? int.Parse(value) : 0;
-                    request.Body = new byte[length];
-                    for (int read = 0, n; read < length; read += n)
-                        if ((n = stream.Read(request.Body, read, length - read)) == 0)
-                            throw new EndOfStreamException();
-                    string contentType;
-                    byte[] body;
-                    int status = Answer(request, out contentType, out body);
-                    string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : status == 401 ? " Unauthorized" : status == 404 ? " Not Found" : " Bad Request") + "\r\nContent-Type: " + contentType +
-                        "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
-                    Write(stream, Encoding.ASCII.GetBytes(head));
-                    Write(stream, body);
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("; " + e.GetType().Name + ": " + e.Message);
-                }
+                Console.WriteLine("; " + e.GetType().Name + ": " + e.Message);
             }
         }
 

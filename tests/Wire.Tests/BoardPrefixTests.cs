@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Xunit;
@@ -299,21 +297,10 @@ namespace Wire.Tests
                 + Block("线", "{ \"type\": \"Circle\", \"center\": [0,0], \"radius\": 0.5 }" + Tags("线号", "位置")) + ","
                 + Block("*Model_Space", string.Join(",", Outline("100", 0, "P1"), Insert("110", "连接器", 0, 0, "\"位置\": \"P1\""),
                     Insert("120", "线", 2, 3, "\"线号\": \"W1\", \"位置\": \"P1\""), Board(100, 0, 200, 0))) + "] }");
-            string host = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../host/bin/Debug/net48/host.exe"));
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + host + "\" board.dwg --support \"" + Support() + "\" --set zx-gs=5")
-            {
-                WorkingDirectory = folder, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8
-            };
-            using (Process process = Process.Start(start))
-            {
-                StreamWriter input = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false));
-                input.Write("(wire:sharp-board-prefix \"" + Param() + "\")\nall\nall\n");
-                input.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(60000));
-                Assert.Contains("[messagebox] 应用程序发生异常:The given key '颜色' was not present in the dictionary.", output);
-                Assert.Contains("\"" + Param() + "\"", output);
-            }
+            string output = Drawing.Host("board.dwg --support \"" + Support() + "\" --set zx-gs=5",
+                "(wire:sharp-board-prefix \"" + Param() + "\")\nall\nall\n", folder);
+            Assert.Contains("[messagebox] 应用程序发生异常:The given key '颜色' was not present in the dictionary.", output);
+            Assert.Contains("\"" + Param() + "\"", output);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -117,23 +116,7 @@ namespace Wire.Tests
         {
             string folder = Drawing.Folder("prefix-host"), dwg = Path.Combine(folder, Guid.NewGuid() + ".dwg");
             File.WriteAllText(dwg, "{\"layers\":[{\"name\":\"0\"}],\"blocks\":[" + Definitions + "," + Block("*Model_Space", entities ?? Entities()) + "]}");
-            string host = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../host/bin/Debug/net48/host.exe"));
-            string args = "\"" + host + "\" \"" + dwg + "\" --support \"" + Blocks + "\" --set zx-gs=" + code + string.Concat(settings.Select(s => " --set " + s));
-            ProcessStartInfo start = new ProcessStartInfo("mono", args)
-            {
-                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
-                StandardOutputEncoding = System.Text.Encoding.UTF8
-            };
-            start.EnvironmentVariables["HOME"] = folder;
-            using (Process p = Process.Start(start))
-            {
-                byte[] input = new System.Text.UTF8Encoding(false).GetBytes(script);
-                p.StandardInput.BaseStream.Write(input, 0, input.Length);
-                p.StandardInput.Close();
-                var output = p.StandardOutput.ReadToEndAsync();
-                Assert.True(p.WaitForExit(60000), "the host did not end");
-                return output.Result;
-            }
+            return Drawing.Host("\"" + dwg + "\" --support \"" + Blocks + "\" --set zx-gs=" + code + string.Concat(settings.Select(s => " --set " + s)), script, folder);
         }
 
         [Fact]

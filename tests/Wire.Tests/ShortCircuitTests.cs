@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -167,22 +166,9 @@ namespace Wire.Tests
         [Fact]
         public void WithoutParametersTheLispFormsRefuseWithTheirMessage()
         {
-            string bin = Path.GetDirectoryName(new Uri(typeof(ShortCircuitTests).Assembly.CodeBase).LocalPath);
-            string host = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "..", "host", "bin", "Debug", "net48", "host.exe"));
-            var start = new ProcessStartInfo("mono", "\"" + host + "\"")
-            {
-                RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
-                StandardOutputEncoding = System.Text.Encoding.UTF8,
-            };
-            using (Process process = Process.Start(start))
-            {
-                process.StandardInput.Write("(wire:sharp-dcdl)\n(wire:sharp-dcdlx)\n");
-                process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd().Replace("\r", "");
-                Assert.True(process.WaitForExit(60000));
-                string refusal = "[messagebox] 应用程序发生异常:\n没有向导出短路的lisp函数传入有效的参数，退出\nnil\n";
-                Assert.Equal(refusal + refusal, output.Substring(0, output.IndexOf("; drawing")));
-            }
+            string output = Drawing.Host("", "(wire:sharp-dcdl)\n(wire:sharp-dcdlx)\n").Replace("\r", "");
+            string refusal = "[messagebox] 应用程序发生异常:\n没有向导出短路的lisp函数传入有效的参数，退出\nnil\n";
+            Assert.Equal(refusal + refusal, output.Substring(0, output.IndexOf("; drawing")));
         }
 
         [Fact]
