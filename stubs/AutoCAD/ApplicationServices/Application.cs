@@ -98,8 +98,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         /// <summary>Shows the real window and goes on; the script drives it afterwards.</summary>
         public static void ShowModelessDialog(System.Windows.Forms.Form form) { form.Show(); System.Windows.Forms.Application.DoEvents(); }
-
-        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form form) { return form.ShowDialog(); }
     }
 
     /// <summary>The drawing's window; the stand-in has none, so its handle is zero.</summary>

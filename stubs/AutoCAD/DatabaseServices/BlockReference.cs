@@ -25,8 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Rotation { get; set; }
         public Scale3d ScaleFactors { get; set; } = new Scale3d(1);
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public bool IsDynamicBlock { get { return false; } }
-        public ObjectId DynamicBlockTableRecord { get { return BlockTableRecord; } }
         public AttributeCollection AttributeCollection { get { return _attributes; } }
 
         public string Name { get { return BlockTableRecord.IsNull ? "" : ((BlockTableRecord)BlockTableRecord.Target).Name; } }

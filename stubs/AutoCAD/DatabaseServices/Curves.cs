@@ -19,7 +19,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d StartPoint { get { return GetPointAtParameter(StartParam); } }
         public Point3d EndPoint { get { return GetPointAtParameter(EndParam); } }
         public Point3d GetPointAtDist(double value) { return GetPointAtParameter(GetParameterAtDistance(value)); }
-        public double GetLength() { return GetDistanceAtParameter(EndParam); }
 
         /// <summary>Points along the curve close enough to bound it.</summary>
         protected override IEnumerable<Point3d> ExtentPoints()
@@ -72,7 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Center { get; set; }
         public double Radius { get; set; }
-        public double Diameter { get { return Radius * 2; } set { Radius = value / 2; } }
         public override bool Closed { get { return true; } set { } }
 
         public override double StartParam { get { return 0; } }
@@ -156,12 +154,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _bulges.Insert(index, bulge);
         }
 
-        public void RemoveVertexAt(int index) { _points.RemoveAt(index); _bulges.RemoveAt(index); }
         public Point2d GetPoint2dAt(int index) { return _points[index]; }
         public Point3d GetPoint3dAt(int index) { return new Point3d(_points[index].X, _points[index].Y, Elevation); }
         public double GetBulgeAt(int index) { return _bulges[index]; }
-        public void SetPointAt(int index, Point2d pt) { _points[index] = pt; }
-        public void SetBulgeAt(int index, double bulge) { _bulges[index] = bulge; }
 
         private int Segments { get { return _points.Count < 2 ? 0 : _closed ? _points.Count : _points.Count - 1; } }
 

@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
     public enum DwgVersion { Current, AC1024, AC1027, AC1032, Newest }
-    public enum FileOpenMode { OpenForReadAndReadShare, OpenForReadAndWriteNoShare, OpenForReadAndAllShare, OpenTryForReadShare }
 
     public struct Handle
     {
@@ -27,11 +26,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public static readonly ObjectId Null = new ObjectId();
         public bool IsNull { get { return Target == null; } }
-        public bool IsValid { get { return Target != null; } }
         public bool IsErased { get { return Target != null && Target.IsErased; } }
         public Handle Handle { get { return Target == null ? new Handle(0) : Target.Handle; } }
         public Database Database { get { return Target == null ? null : Target.Database; } }
-        public Runtime.RXClass ObjectClass { get { return Target == null ? null : Runtime.RXClass.GetClass(Target.GetType()); } }
 
         public DBObject GetObject(OpenMode mode) { return Transaction.Open(this, false); }
 
@@ -65,15 +62,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Id { get { return ObjectId; } }
         public ObjectId OwnerId { get; internal set; }
         public bool IsErased { get; private set; }
-        public bool IsWriteEnabled { get { return true; } }
-        public bool IsReadEnabled { get { return true; } }
-        public bool IsNewObject { get { return Database == null; } }
 
         public void Erase() { Erase(true); }
         public virtual void Erase(bool erasing) { IsErased = erasing; }
         public void UpgradeOpen() { }
         public void Close() { }
-        public void DowngradeOpen() { }
         public void Dispose() { }
 
         /// <summary>The extended data of every application: (1001 name) then its values.</summary>
@@ -145,7 +138,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ((BlockTable)BlockTableId.Target).Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
             ((BlockTable)BlockTableId.Target).Add(new BlockTableRecord { Name = BlockTableRecord.PaperSpace });
             Clayer = ((LayerTable)LayerTableId.Target).Add(new LayerTableRecord { Name = "0" });
-            Textstyle = ((TextStyleTable)TextStyleTableId.Target).Add(new TextStyleTableRecord { Name = "Standard" });
+            ((TextStyleTable)TextStyleTableId.Target).Add(new TextStyleTableRecord { Name = "Standard" });
             foreach (string name in new[] { "ByBlock", "ByLayer", "Continuous" })
                 ((LinetypeTable)LinetypeTableId.Target).Add(new LinetypeTableRecord { Name = name });
         }
@@ -157,11 +150,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId NamedObjectsDictionaryId { get; private set; }
         public ObjectId GroupDictionaryId { get; private set; }
         public ObjectId Clayer { get; set; }
-        public ObjectId Textstyle { get; set; }
         public ObjectId Tablestyle { get; set; }
         public string Filename { get; internal set; }
         public TransactionManager TransactionManager { get { return _transactionManager; } }
-        public ObjectId CurrentSpaceId { get { return ((BlockTable)BlockTableId.Target)[BlockTableRecord.ModelSpace]; } }
 
         internal ObjectId AddObject(DBObject obj, ObjectId owner)
         {
@@ -189,11 +180,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>Reads a drawing file of the stand-in's format into this (empty) database.</summary>
         public void ReadDwgFile(string fileName, System.IO.FileShare fileSharing, bool allowCPConversion, string password)
-        {
-            DwgFile.Read(this, fileName);
-        }
-
-        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
             DwgFile.Read(this, fileName);
         }
@@ -259,7 +245,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public Transaction TopTransaction { get { return _open.Count == 0 ? null : _open.Peek(); } }
-        public int NumberOfActiveTransactions { get { return _open.Count; } }
 
         internal void Ended(Transaction t)
         {

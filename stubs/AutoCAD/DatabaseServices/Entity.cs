@@ -21,17 +21,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { Color = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, (short)value); }
         }
 
-        public ObjectId LayerId
-        {
-            get
-            {
-                LayerTable lt = Database == null ? null : (LayerTable)Database.LayerTableId.Target;
-                return lt != null && lt.Has(Layer) ? lt[Layer] : ObjectId.Null;
-            }
-            set { Layer = ((LayerTableRecord)value.Target).Name; }
-        }
-
-        public ObjectId BlockId { get { return OwnerId; } }
         public string BlockName { get { return OwnerId.IsNull ? "" : ((BlockTableRecord)OwnerId.Target).Name; } }
 
         public void SetDatabaseDefaults() { SetDatabaseDefaults(Application.CurrentDatabase); }

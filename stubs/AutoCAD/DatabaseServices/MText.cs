@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Width { get; set; }
         public double Rotation { get; set; }
         public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
-        public ObjectId TextStyleId { get; set; }
 
         public string Text { get { return Contents.Replace("\\P", "\n"); } }
 
@@ -55,9 +54,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<ObjectId> _ids = new List<ObjectId>();
         public bool Selectable { get; set; } = true;
-        public string Description { get; set; } = "";
         public void Append(ObjectId id) { _ids.Add(id); }
-        public ObjectId[] GetAllEntityIds() { return _ids.Where(id => !id.IsErased).ToArray(); }
-        public int NumEntities { get { return GetAllEntityIds().Length; } }
     }
 }

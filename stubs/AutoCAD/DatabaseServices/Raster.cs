@@ -18,7 +18,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private const string Dictionary = "ACAD_IMAGE_DICT";
 
         public string SourceFileName { get; set; }
-        public bool IsLoaded { get; private set; }
         public Vector2d Size { get; private set; }
 
         public static ObjectId GetImageDictionary(Database db)
@@ -46,7 +45,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             using (System.Drawing.Image image = System.Drawing.Image.FromFile(SourceFileName))
                 Size = new Vector2d(image.Width, image.Height);
-            IsLoaded = true;
         }
     }
 

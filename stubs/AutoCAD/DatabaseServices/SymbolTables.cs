@@ -55,17 +55,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class LayerTableRecord : SymbolTableRecord
     {
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
-        public bool IsOff { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsLocked { get; set; }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
     {
-        public string FileName { get; set; } = "txt";
-        public string BigFontFileName { get; set; } = "";
-        public double TextSize { get; set; }
-        public double XScale { get; set; } = 1;
     }
 
     public class LinetypeTableRecord : SymbolTableRecord { }
@@ -79,11 +72,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly List<Entity> _entities = new List<Entity>();
 
         public Point3d Origin { get; set; }
-        public bool IsLayout { get { return Name == ModelSpace || Name == PaperSpace; } }
-        public bool IsAnonymous { get { return Name != null && Name.StartsWith("*") && !IsLayout; } }
-        public bool IsFromExternalReference { get { return false; } }
         public bool HasAttributeDefinitions { get { return Entities.Any(e => e is AttributeDefinition); } }
-        public string Comments { get; set; } = "";
 
         public ObjectId AppendEntity(Entity entity)
         {
@@ -96,20 +85,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void ClearEntities() { _entities.Clear(); }
         internal IEnumerable<Entity> Entities { get { return _entities.Where(e => !e.IsErased); } }
-
-        /// <summary>The references to this block in the whole drawing.</summary>
-        public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool includeErased)
-        {
-            ObjectIdCollection ids = new ObjectIdCollection();
-            if (Database == null) return ids;
-            foreach (DBObject o in Database.Objects)
-            {
-                BlockReference r = o as BlockReference;
-                if (r != null && r.BlockTableRecord == ObjectId && (includeErased || !r.IsErased) && !r.OwnerId.IsNull)
-                    ids.Add(r.ObjectId);
-            }
-            return ids;
-        }
 
         public IEnumerator<ObjectId> GetEnumerator() { return Entities.Select(e => e.ObjectId).ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -66,10 +66,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Elevation { get; set; }
         public HatchStyle HatchStyle { get; set; }
         public double PatternAngle { get; set; }
-        public double PatternScale { get; set; } = 1;
         public string PatternName { get; private set; } = "";
         public HatchPatternType PatternType { get; private set; }
-        public bool Associative { get; set; }
         public int NumberOfLoops { get; private set; }
 
         public void SetHatchPattern(HatchPatternType patternType, string patternName)

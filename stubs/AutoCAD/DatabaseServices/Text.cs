@@ -21,13 +21,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Height { get; set; } = 2.5;
         public double WidthFactor { get; set; } = 1;
         public double Rotation { get; set; }
-        public double Oblique { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public ObjectId TextStyleId { get; set; }
         public TextHorizontalMode HorizontalMode { get; set; }
         public TextVerticalMode VerticalMode { get; set; }
         public bool IsMirroredInX { get; set; }
-        public bool IsMirroredInY { get; set; }
         public Point3d AlignmentPoint { get; set; }
         public bool IsDefaultAlignment { get { return HorizontalMode == TextHorizontalMode.TextLeft && VerticalMode == TextVerticalMode.TextBase; } }
 
@@ -53,8 +51,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private Vector3d Along(double length) { return new Vector3d(Math.Cos(Rotation), Math.Sin(Rotation), 0) * length; }
         private Vector3d Up(double length) { return new Vector3d(-Math.Sin(Rotation), Math.Cos(Rotation), 0) * length; }
-
-        public void AdjustAlignment(Database database) { }
 
         protected override IEnumerable<Point3d> ExtentPoints()
         {
@@ -94,7 +90,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public string Tag { get; set; } = "";
         public bool Invisible { get; set; }
-        public bool IsConstant { get; set; }
 
         /// <summary>Takes the definition's text, tag and look, placed by the reference's transform.</summary>
         public void SetAttributeFromBlock(AttributeDefinition definition, Matrix3d blockTransform)
@@ -102,7 +97,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Tag = definition.Tag;
             TextString = definition.TextString;
             Invisible = definition.Invisible;
-            IsConstant = definition.Constant;
             Layer = definition.Layer;
             Color = definition.Color;
             Height = definition.Height;
@@ -131,7 +125,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Prompt { get; set; } = "";
         public bool Constant { get; set; }
         public bool Invisible { get; set; }
-        public bool Verifiable { get; set; }
-        public bool Preset { get; set; }
     }
 }

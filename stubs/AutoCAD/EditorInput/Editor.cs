@@ -22,8 +22,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public void WriteMessage(string message) { Console.Write(message); }
         public void WriteMessage(string format, params object[] args) { Console.Write(args.Length == 0 ? format : string.Format(format, args)); }
-        public void Regen() { }
-        public void UpdateScreen() { }
 
         private string Ask(string message)
         {
@@ -146,32 +144,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptSelectionResult SelectAll() { return SelectAll(null); }
         public PromptSelectionResult SelectAll(SelectionFilter filter) { return Result(ModelSpace, filter); }
-
-        /// <summary>The entities whose extents lie inside the window.</summary>
-        public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2, SelectionFilter filter)
-        {
-            return Result(ModelSpace.Where(e => InWindow(e, pt1, pt2, false)), filter);
-        }
-
-        /// <summary>The entities whose extents lie inside or cross the window.</summary>
-        public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2, SelectionFilter filter)
-        {
-            return Result(ModelSpace.Where(e => InWindow(e, pt1, pt2, true)), filter);
-        }
-
-        public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2) { return SelectWindow(pt1, pt2, null); }
-        public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2) { return SelectCrossingWindow(pt1, pt2, null); }
-
-        private static bool InWindow(Entity e, Point3d a, Point3d b, bool crossing)
-        {
-            Extents3d box;
-            try { box = e.GeometricExtents; }
-            catch (Runtime.Exception) { return false; }
-            double x0 = Math.Min(a.X, b.X), x1 = Math.Max(a.X, b.X), y0 = Math.Min(a.Y, b.Y), y1 = Math.Max(a.Y, b.Y);
-            if (crossing)
-                return box.MinPoint.X <= x1 && box.MaxPoint.X >= x0 && box.MinPoint.Y <= y1 && box.MaxPoint.Y >= y0;
-            return box.MinPoint.X >= x0 && box.MaxPoint.X <= x1 && box.MinPoint.Y >= y0 && box.MaxPoint.Y <= y1;
-        }
 
         /// <summary>An empty selection is an error, as in the CAD program.</summary>
         private static PromptSelectionResult Result(IEnumerable<Entity> entities, SelectionFilter filter)

@@ -21,7 +21,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptStringOptions : PromptOptions
     {
         public PromptStringOptions(string message) : base(message) { }
-        public bool AllowSpaces { get; set; }
         public string DefaultValue { get; set; }
     }
 
@@ -50,7 +49,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowSubSelections { get; set; }
         public bool RejectObjectsFromNonCurrentSpace { get; set; }
         public bool RejectObjectsOnLockedLayers { get; set; }
-        public bool SingleOnly { get; set; }
     }
 
     public class Keyword

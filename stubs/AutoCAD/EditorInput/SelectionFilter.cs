@@ -17,7 +17,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly TypedValue[] _values;
         public SelectionFilter(TypedValue[] value) { _values = value ?? new TypedValue[0]; }
-        public TypedValue[] GetFilter() { return _values; }
 
         public bool Matches(Entity e)
         {

@@ -14,7 +14,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d Origin { get; }
         public Vector3d Xaxis { get; }
         public Vector3d Yaxis { get; }
-        public Vector3d Zaxis { get { return Xaxis.CrossProduct(Yaxis).GetNormal(); } }
 
         public override string ToString() { return "(" + Origin + "," + Xaxis + "," + Yaxis + ")"; }
     }

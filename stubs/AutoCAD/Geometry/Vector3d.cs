@@ -26,7 +26,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Vector3d Add(Vector3d v) { return this + v; }
         public Vector3d Subtract(Vector3d v) { return this - v; }
-        public Vector3d Negate() { return -this; }
         public double DotProduct(Vector3d v) { return _x * v._x + _y * v._y + _z * v._z; }
         public Vector3d CrossProduct(Vector3d v)
         {
@@ -37,12 +36,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
             double len = Length;
             return len == 0 ? this : this / len;
-        }
-
-        /// Angle to another vector in radians, 0 up to π.
-        public double GetAngleTo(Vector3d v)
-        {
-            return Math.Atan2(CrossProduct(v).Length, DotProduct(v));
         }
 
         /// Applies the linear part of the matrix (no translation).

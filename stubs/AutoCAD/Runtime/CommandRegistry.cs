@@ -14,8 +14,6 @@ namespace Autodesk.AutoCAD.Runtime
         private static readonly Dictionary<string, MethodInfo> _lispFunctions = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<Type, object> _instances = new Dictionary<Type, object>();
 
-        public static IEnumerable<string> Commands { get { return _commands.Keys; } }
-        public static IEnumerable<string> LispFunctions { get { return _lispFunctions.Keys; } }
 
         /// <summary>Registers every public command and Lisp function of the assembly, as NETLOAD does.</summary>
         public static void Load(Assembly assembly)
@@ -23,7 +21,7 @@ namespace Autodesk.AutoCAD.Runtime
             Type[] types;
             try { types = assembly.GetTypes(); }
             catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-            foreach (Type type in types.Where(t => t.IsPublic || t.IsNestedPublic || t.IsNotPublic))
+            foreach (Type type in types.Where(t => !t.IsNested || t.IsNestedPublic))
             {
                 foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
