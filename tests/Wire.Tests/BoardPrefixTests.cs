@@ -143,6 +143,11 @@ namespace Wire.Tests
             Database db = Open(Board(100, 0, 200, 0));
             Prefix("5", Param());
             Assert.Equal(Base, Drawn(db).Skip(8));
+
+            // a scale factor of 2 scales each end about its board point: the outlines stay on it
+            db = Open(Board(100, 0, 200, 0));
+            Prefix("5", Param("<镜像>否</镜像><比例因子>2</比例因子>"));
+            Assert.Equal(new[] { "Polyline (80,-6)", "Circle (84,0) r=2", "Polyline (200,-6)" }, Drawn(db).Skip(8).Where(d => d.StartsWith("Polyline") || d.StartsWith("Circle (84")));
         }
 
         /// <summary>A group of records as the download job takes it: ((("key" . "value") ...) ...).</summary>
