@@ -307,7 +307,7 @@ namespace Wire
                     bci.colorDict = colorDict;
                     bci.tilesContent = tilesContent;
                     bci.curys = curys;
-                    bci.basePoint = new Point3d(Convert.ToDouble(line["X坐标"]), Convert.ToDouble(line["Y坐标"]), 0);
+                    bci.basePoint = bci.startPoint;
                     // Without a direction the connector keeps whatever default dic
                     // BoardConnectorFix holds. This happens when the row had no opposite end key.
                     if (line.Keys.Contains("方向") && line["方向"] != "")
