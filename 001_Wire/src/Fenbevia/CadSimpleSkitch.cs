@@ -482,7 +482,14 @@ namespace Fenbevia
         {
             // After this the transaction is finished, and further Draw calls on the same instance
             // cannot use it.
-            _transaction.Commit();
+            try
+            {
+                _transaction.Commit();
+            }
+            finally
+            {
+                _transaction.Dispose();
+            }
         }
     }
 }
