@@ -201,10 +201,9 @@ namespace Wire
 						// end keeps only the fields set just below.
 						if(rows.Count()>=1)
 						{
-							// TakeWhile stops at the first excluded key, so only the columns that
-							// come before 线号, E1, E2 or the block fields in the row's key order
-							// are copied.
-							part1 = new StringPair(rows[0].TakeWhile((kv)=>{return ( !  (new string[] {"线号", "E1", "E2","块名","插入点X","插入点Y","Ha-Dl"}.Contains(kv.Key)));}));
+							// Every column except 线号, E1, E2 and the block fields is
+							// copied, whatever the row's key order.
+							part1 = new StringPair(rows[0].Where((kv)=>{return ( !  (new string[] {"线号", "E1", "E2","块名","插入点X","插入点Y","Ha-Dl"}.Contains(kv.Key)));}));
 						}
 						StringPair part2 = new StringPair();
 						if(p.Keys.Contains("位置")) part2.Add("位置", p["位置"]);
