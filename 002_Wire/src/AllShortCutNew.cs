@@ -133,11 +133,9 @@ namespace Wire
                         StringPair codes = new StringPair();
                         if(orginRows.Count()>=1)
                         {
-                            // TakeWhile stops at the first column named in this list, so only the
-                            // columns that come before it in the matching row are copied. Column
-                            // order in the source row therefore decides which attributes each
-                            // short-circuit end inherits.
-                            codes =new StringPair(orginRows[0].TakeWhile(p=> !new string[] {"线号","E1","E2","块名","插入点X","插入点Y","Ha-Dl"}.Contains(p.Key)));
+                            // Every column of the matching row is copied except the ones named in
+                            // this list, whatever their order in the source row.
+                            codes =new StringPair(orginRows[0].Where(p=> !new string[] {"线号","E1","E2","块名","插入点X","插入点Y","Ha-Dl"}.Contains(p.Key)));
                         }
 
                         StringPair locations = new StringPair();
