@@ -309,8 +309,8 @@ namespace Wire
             {
                 workfixlistToPack.Add(workfixlist[i]);
             }
-            // Pack is expected to remove the groups it places; if it returns true without removing
-            // any, this loop never ends, because firstpoint does not move.
+            // Pack removes the groups it places; each later pass packs from the right of the groups
+            // placed so far.
             while (workfixlistToPack.Count > 0)
             {
                 if (!(new EntityPack()
@@ -328,7 +328,8 @@ namespace Wire
                     Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("当前工位信息超出预设边界，请核查！");
                     return;
                 }
-                firstpoint = firstpoint + new Vector3d(0, 0, 0);
+                List<ObjectId> placed = workfixlist.Where(g => !workfixlistToPack.Contains(g)).SelectMany(g => g).ToList();
+                firstpoint = new Point3d(placed.MaxCorner().X, firstpoint.Y, firstpoint.Z);
             }
         }
     }
