@@ -197,8 +197,8 @@ namespace Wire
             }
             try
             {
-                DateTime datetime = System.DateTime.FromOADate(inputvalue);
-                result.Add(new TypedValue((int)LispDataType.Text, datetime.ToLocalTime()));
+                DateTime datetime = System.DateTime.FromOADate(inputvalue - 2415018.5);
+                result.Add(new TypedValue((int)LispDataType.Text, datetime.ToLocalTime().ToString()));
             }
             catch
             { }
@@ -497,6 +497,8 @@ namespace Wire
             catch (System.Exception ex)
             {
                 currentresult = ex.Message;
+                result = new ResultBuffer();
+                result.Add(new TypedValue((int)LispDataType.Text, currentresult));
             }
             return result;
         }

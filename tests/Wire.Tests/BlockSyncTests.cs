@@ -47,14 +47,13 @@ namespace Wire.Tests
         }
 
         [Fact]
-        public void GetDatetimeFromJulianDateReadsAnOleDate()
+        public void GetDatetimeFromJulianDateReadsAJulianDayNumber()
         {
             Func<double, ResultBuffer> call = d => Lisp.Call("valranor:getDatetimeFromJulianDate", new TypedValue((int)LispDataType.Double, d));
-            // the date is taken as universal time and given in local time
-            Assert.Equal(new DateTime(2023, 3, 15, 12, 0, 0, DateTimeKind.Utc).ToLocalTime(), call(45000.5).AsArray()[0].Value);
-            // no real number: day 0
-            Assert.Equal(new DateTime(1899, 12, 30, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(),
-                Lisp.Call("valranor:getDatetimeFromJulianDate", Lisp.Text("45000")).AsArray()[0].Value);
+            // the date is taken as universal time and given as text in local time
+            Assert.Equal(new DateTime(2023, 3, 15, 12, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString(), call(2460019.0).AsArray()[0].Value);
+            // no real number is day 0 of the Julian count, out of range as -1e9 is: nil
+            Assert.Empty(Lisp.Call("valranor:getDatetimeFromJulianDate", Lisp.Text("45000")).AsArray());
             Assert.Empty(call(-1e9).AsArray());
         }
 
@@ -115,8 +114,8 @@ namespace Wire.Tests
                 Assert.Equal((short)LispDataType.DottedPair, words[5].TypeCode);
                 Assert.Equal(2 + 2 * (2 + 7 * 4), words.Length);
 
-                Assert.Empty(Lisp.Call("valranor:get_ocr_from_web", Lisp.Text(picture + ".none"), Lisp.Text("code")).AsArray());
-                Assert.Empty(Lisp.Call("valranor:get_ocr_from_web", Lisp.Text(picture)).AsArray());
+                Assert.Equal(new object[] { "指定路径文件不存在！" }, Values(Lisp.Call("valranor:get_ocr_from_web", Lisp.Text(picture + ".none"), Lisp.Text("code"))));
+                Assert.Equal(new object[] { "参数必须为图片文件路径，授权码！" }, Values(Lisp.Call("valranor:get_ocr_from_web", Lisp.Text(picture))));
             }
             finally { server.Stop(); }
         }
