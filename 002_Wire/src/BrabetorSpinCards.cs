@@ -27,7 +27,7 @@ namespace Wire
             {
                 string Code = wc["线号"];
                 Fenbevia.StringPair cons = this.wireConstruct.Find(p=>p.Keys.Contains("线号")&&p["线号"]==Code);
-                if (cons != null)
+                if (cons != null && !wc.Keys.Contains("构成号"))
                 {
                     wc.Add("构成号", cons["构成号"]);
                 }
