@@ -206,8 +206,8 @@ namespace Wire
         {//判断字符串是否全为数字
             for (int i = 0; i < temp.Length; i++)
             {
-                // Convert.ToByte throws for characters above 255, such as Chinese text.
-                byte tempbyte = Convert.ToByte(temp[i]);
+                // Characters are compared by code point, so Chinese text is simply non-numeric.
+                char tempbyte = temp[i];
                 //判断是否为数字
                 if (tempbyte < 48 || tempbyte > 57)
                 {
