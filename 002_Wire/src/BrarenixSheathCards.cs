@@ -61,6 +61,7 @@ namespace Wire
             if (r != "")
             {
                 ed.WriteMessage("\n" + r);
+                return;
             }
             _merge_wire_construct();
             SpinSheathWire ssw = new SpinSheathWire();
