@@ -292,11 +292,11 @@ namespace Wire
             //暂存插入点数据
             Dictionary<int, Point3d> pointhead = new Dictionary<int, Point3d>();
 
-            // When there are wires, the wire pages set the frame count; a material page past the
-            // last wire page is not drawn in this branch.
+            // When there are wires, the larger of the wire and material page counts sets the frame
+            // count.
             if (wire_groups.Count > 0)
             {
-                for (int i = 0; i < wire_groups.Count; i++)
+                for (int i = 0; i < Math.Max(wire_groups.Count, mat_groups.Count); i++)
 				{
 
                     pointhead.Add(i,this.startPoint);
@@ -308,7 +308,7 @@ namespace Wire
                     _fixframe_data.Add("插入点Y", "0.0");
                     StringTable _pw = new StringTable();
                     int li_p = 0;
-                    foreach (var _j in wire_groups[i])
+                    foreach (var _j in (i < wire_groups.Count ? wire_groups[i] : new StringTable()))
                     {
                         li_p += 1;
                         StringPair _pw_pair = new StringPair();
