@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -144,10 +145,11 @@ namespace Wire
                     if (tp.Keys.Contains("数量") && !string.IsNullOrEmpty(tp["数量"]))
                     {
                         string tempNum = tp["数量"];
-                        bool answer = bolNum(tempNum);
+                        double parsed;
+                        bool answer = double.TryParse(tempNum, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out parsed);
                         if (answer)
                         {
-                            return double.Parse(tp["数量"]);
+                            return parsed;
                         }
                         else
                         {
@@ -255,7 +257,7 @@ namespace Wire
             if (subWireTables.Count > 0)
             {
                 //线材电线区域清单进行切割
-                for (int i = 0; i < subWireTables.Count; i++)
+                for (int i = 0; i < Math.Max(subWireTables.Count, subMatTables.Count); i++)
                 {
                     insertPoints.Add(i, startPoint);
 
@@ -270,7 +272,7 @@ namespace Wire
                     //按照每个切片的大小进行分别制表绘制，电线表格整合为一个StringTable
                     StringTable wSt = new StringTable();
                     int num = 0;
-                    foreach (var p in subWireTables[i])
+                    foreach (var p in i < subWireTables.Count ? subWireTables[i] : new StringTable())
                     {
                         num++;
                         StringPair sp = new StringPair();
