@@ -46,7 +46,7 @@ namespace Wire
                 string str = args[0];
                 string pattern = args[1];
                 Match m = Regex.Match(str, pattern);
-                for (int i = 0; i < m.Groups.Count; i++)
+                for (int i = 0; m.Success && i < m.Groups.Count; i++)
                 {
                     rb_Return.Add(new TypedValue((int)LispDataType.Text, m.Groups[i].Value));
                 }

@@ -126,8 +126,8 @@ namespace Wire.Tests
             Assert.Equal(new[] { "线号45A", "45", "A" }, texts(Lisp.Call("wire:sharp-regexp-group", Lisp.Text("线号45A"), Lisp.Text(@"线号(\d+)([A-Z])"))));
             // a value that is not text is skipped and not counted
             Assert.Equal(new[] { "123", "123" }, texts(Lisp.Call("wire:sharp-regexp-group", Lisp.Text("AB-123"), new TypedValue((int)Autodesk.AutoCAD.Runtime.LispDataType.Int16, (short)5), Lisp.Text(@"(\d+)"))));
-            // no match still gives the whole (empty) match
-            Assert.Equal(new[] { "" }, texts(Lisp.Call("wire:sharp-regexp-group", Lisp.Text("xyz"), Lisp.Text(@"(\d+)"))));
+            // no match: nothing
+            Assert.Empty(texts(Lisp.Call("wire:sharp-regexp-group", Lisp.Text("xyz"), Lisp.Text(@"(\d+)"))));
             Assert.Empty(texts(Lisp.Call("wire:sharp-regexp-group", Lisp.Text("AB-123"))));
         }
 
