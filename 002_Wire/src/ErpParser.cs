@@ -95,7 +95,7 @@ namespace Wire
 
             if (res.Length == 0 && sub.Length == 0)
             {
-                return "\n( " + dc(node.Name) + " . " + dc(node.Value) + " )";
+                return "\n( " + dc(node.Name) + " . " + dc(node.Value ?? "") + " )";
             }
             return "\n( " + dc(node.Name) + res + sub + " )";
         }
