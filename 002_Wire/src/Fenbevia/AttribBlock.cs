@@ -1199,7 +1199,10 @@ namespace Fenbevia
                                     }
                                     else
                                     {
-                                        entity.ColorIndex = int.Parse(attpair.Value);
+                                        if (!string.IsNullOrEmpty(attpair.Value))
+                                        {
+                                            entity.ColorIndex = int.Parse(attpair.Value);
+                                        }
                                     }
                                 }
                             }
@@ -1559,14 +1562,14 @@ namespace Fenbevia
         }
         /// <summary>
         /// Same as the BlockReference overload, for a reference given by id. The reference is
-        /// opened for read, while appending attributes needs it open for write.
+        /// opened for write, since appending attributes needs it open for write.
         /// </summary>
         public static void AppendAttribToBlock(ObjectId blkid, Dictionary<string, string> attPair)
         {
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Transaction myT = cadDoc.Database.TransactionManager.StartTransaction();
 
-            BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForRead);
+            BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
             //打开块参照对应的块定义
             BlockTableRecord btr = (BlockTableRecord)myT.GetObject(blkref.BlockTableRecord, OpenMode.ForRead);
 
