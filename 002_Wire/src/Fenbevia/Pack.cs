@@ -48,7 +48,7 @@ namespace Fenbevia
 
             _up_pack = new Point2d(minCorner.X, maxCorner.Y) + new Vector2d(entShift.X, 0);
             _down_pack = new Point2d(minCorner.X, maxCorner.Y) + new Vector2d(0, -entShift.Y); 
-            _right_down = new Point2d(maxCorner.X, minCorner.Y) + new Vector2d(entShift.X, -entShift.Y);
+            _right_down = new Point2d(maxCorner.X, minCorner.Y) + new Vector2d(-entShift.X, entShift.Y);
         }
         /// <summary>
         /// 判断是否在内部
