@@ -258,11 +258,14 @@ namespace Fenbevia
                 generated = true;
             }
 
-            // Only the first sub-region is consulted and the position argument is not used; with
-            // no sub-regions the result is empty.
+            // The first sub-region whose location matches is consulted; an unknown position
+            // returns an empty list.
             foreach (var reg in regions)
             {
-                return reg.getCoordPerimeter(coord);
+                if (reg.location == pos)
+                {
+                    return reg.getCoordPerimeter(coord);
+                }
             }
 
             return ret;
