@@ -110,14 +110,17 @@ namespace Wire.Tests
         [Fact]
         public void BomOnAnEmptyDrawingRefusesTheSelectionsAndDrawsOnlyTheHead()
         {
-            Database db = Drawing.Open("");
+            Drawing.Open("");
+            // a new drawing, never saved: the workbook has no place beside it
+            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Open(null).Database;
             Drawing.Run("bom");
             Bom bom = BomMain.bomcontrol;
             Assert.Equal("", Find<TextBox>(bom, "CarType").Text);
             Drawing.Answers("all", "all", "0,-20");
             Assert.Equal("没有框选图纸", Assert.Throws<System.Exception>(() => Find<Button>(bom, "buttonDwg").PerformClick()).Message);
             Assert.Equal("没有框选列表", Assert.Throws<System.Exception>(() => Find<Button>(bom, "buttonWireTable").PerformClick()).Message);
-            Find<Button>(bom, "buttonOk").PerformClick();
+            Find<CheckBox>(bom, "checkExlOut").Checked = true;
+            Assert.Contains("未能将BOM输出到EXCEL文件", Drawing.Output(() => Find<Button>(bom, "buttonOk").PerformClick()));
             Assert.Equal(new[] { "序号", "线种", "线径", "颜色", "用量", "汇总" }, Assert.Single(DrawnTable(db)));
         }
 

@@ -36,6 +36,8 @@ namespace Fenbevia
                 xlsMode.AddSheet(newShell);
 
                 var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+                if (!Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.IsNamedDrawing)
+                    return "未能将BOM输出到EXCEL文件";
                 string dwgName = db.Filename;
                 // Strips the last four characters, the ".dwg" extension, and writes the .xls
                 // beside the drawing. Example: C:\a\b.dwg becomes C:\a\b.xls.
@@ -46,6 +48,14 @@ namespace Fenbevia
                 return fileCount;
             }
             catch(Autodesk.AutoCAD.Runtime.Exception)
+            {
+                return "未能将BOM输出到EXCEL文件";
+            }
+            catch(IOException)
+            {
+                return "未能将BOM输出到EXCEL文件";
+            }
+            catch(UnauthorizedAccessException)
             {
                 return "未能将BOM输出到EXCEL文件";
             }

@@ -123,6 +123,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public EditorInput.Editor Editor { get { return _editor; } }
         public DatabaseServices.TransactionManager TransactionManager { get { return Database.TransactionManager; } }
         public string Name { get { return Database.Filename ?? "Drawing1.dwg"; } }
+        public bool IsNamedDrawing { get { return Database.Filename != null; } }
         public DocumentLock LockDocument() { return new DocumentLock(); }
         public Window Window { get; } = new Window();
     }
