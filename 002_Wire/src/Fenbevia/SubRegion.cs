@@ -499,7 +499,7 @@ namespace Fenbevia
                 // no region gets no Grid.
                 List<int> indexList = ((int[])indexs).ToList<int>();
                 // 过滤区域
-                double mini = 100000000;
+                double mini = double.MaxValue;
                 object obj = null;
                 if (indexList.Count == 0)
                 {
@@ -593,7 +593,7 @@ namespace Fenbevia
             object indexs = arrange.locate_region_indexs(coord.X, coord.Y);
             List<int> indexList = ((int[])indexs).ToList<int>();
             // 过滤区域
-            double mini = 100000000;
+            double mini = double.MaxValue;
             object obj = null;
             if (indexList.Count != 0)
             {
