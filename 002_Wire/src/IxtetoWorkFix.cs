@@ -222,7 +222,7 @@ namespace Wire
         }
         /// <summary>
         /// Draws one frame per page, where page i pairs wire chunk i with connector chunk i;
-        /// connector chunks beyond the wire page count are not drawn when wires exist.
+        /// pages run to whichever of the wire or connector chunk counts is larger.
         /// </summary>
         protected override void DrawTable()
         {
@@ -292,7 +292,7 @@ namespace Wire
             Dictionary<int, Point3d> wirepCount = new Dictionary<int, Point3d>();
             if (preWireTableList.Count > 0)
             {
-                for (int i = 0; i < preWireTableList.Count; i++)
+                for (int i = 0; i < Math.Max(preWireTableList.Count, preMatTableList.Count); i++)
                 {
                     wirepCount.Add(i, startPoint);
                     // The title pair is shared across pages, so these keys are removed and
@@ -305,7 +305,7 @@ namespace Wire
                     titleTable.Add("插入点Y", "0.0");
                     var preWireTable = new StringTable(); 
                     int num1 = 0;
-                    foreach (StringPair stp in preWireTableList[i])
+                    foreach (StringPair stp in (i < preWireTableList.Count ? preWireTableList[i] : new StringTable()))
                     {
                         num1 += 1;
                         var newPairs = new StringPair();
