@@ -288,11 +288,11 @@ namespace Wire
 
             Dictionary<int, Point3d> locateDict = new Dictionary<int, Point3d>();
 
-            // When there are wires, the page count follows the wire chunks; part chunks beyond
-            // that count are not drawn.
+            // When there are wires, the page count follows the larger of the wire and part chunk
+            // counts.
             if (wires_result_changed.Count > 0)
             {
-                for (int i = 0; i < wires_result_changed.Count; i++)
+                for (int i = 0; i < Math.Max(wires_result_changed.Count, mat_result_changed.Count); i++)
                 {
                     locateDict.Add(i, startPoint);
                     BaseAtt.Remove("块名");
@@ -304,7 +304,7 @@ namespace Wire
 
                     StringTable wire_result_now = new StringTable();
                     int k = 0;
-                    foreach (StringPair item in wires_result_changed[i])
+                    foreach (StringPair item in (i < wires_result_changed.Count ? wires_result_changed[i] : new StringTable()))
                     {
                         k = k + 1;
                         StringPair newone = new StringPair();
