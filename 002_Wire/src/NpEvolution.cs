@@ -192,10 +192,9 @@ namespace Wire
             //附件信息
             StringPair makesearch2 = new StringPair(new List<string>() { "块名", "位置" }, new List<string>() { "附件", posit });
             StringTable result2 = sourceContent ^ makesearch2;
-            // Terminals and seals are left out here. Rows without a name key would make this
-            // indexer throw.
-            result2.RemoveAll(p => { return p["名称"] == "端子"; });
-            result2.RemoveAll(p => { return p["名称"] == "防水栓"; });
+            // Terminals and seals are left out here. Rows without a name key are kept.
+            result2.RemoveAll(p => { return p.Keys.Contains("名称") && p["名称"] == "端子"; });
+            result2.RemoveAll(p => { return p.Keys.Contains("名称") && p["名称"] == "防水栓"; });
 
             if (result2.Count() > 0)
             {
