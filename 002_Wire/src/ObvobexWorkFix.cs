@@ -86,7 +86,7 @@ namespace Wire
 
             if (wireList.Count > 0)
             {
-                for (int j = 0; j < wireList.Count; j++)
+                for (int j = 0; j < Math.Max(wireList.Count, matList.Count); j++)
                 {
                     insertpoints.Add(j, startPoint);
 
@@ -103,7 +103,7 @@ namespace Wire
                     //修改键名
                     StringTable wiretemp = new StringTable();
                     int k = 0;
-                    foreach (StringPair key in wireList[j])
+                    foreach (StringPair key in j < wireList.Count ? wireList[j] : new StringTable())
                     {
                         // k is incremented before use, so the first row's keys end in 1 (e.g.
                         // "线号1" to "线号24"). The block's attribute tags have to follow that
@@ -476,7 +476,7 @@ namespace Wire
 
 
             StringTable linedest = lineTable ^ sp;
-            StringTable linesource = lineTable ^ sp;
+            StringTable linesource = lineTable ^ sp1;
             StringTable send = new StringTable();
             foreach (StringPair key in linedest)
             {
