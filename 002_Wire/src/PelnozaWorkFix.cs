@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using System.Globalization;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -76,9 +77,9 @@ namespace Wire
                 double sum = parts.Sum(st => { if (st.Keys.Contains("数量") && (!string.IsNullOrEmpty(st["数量"])))
                     {
                         string tempstr = st["数量"];
-                        bool m=bolNum(tempstr);                     
-                        if (m == true)
-                          return double.Parse(st["数量"]);
+                        double qty;
+                        if (double.TryParse(tempstr, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out qty))
+                          return qty;
                      return 1; }
                     return 1; });
                 item.Add("汇总", sum.ToString());
