@@ -318,17 +318,17 @@ namespace Wire
                 spair += this.tilesContent;
             }
 
-            if (!spair.Keys.Contains("制作日期"))
+            if (spair.Keys.Contains("制作日期"))
             {
                 spair.Remove("制作日期");
             }
             spair.Add("制作日期", System.DateTime.Now.ToString("yyyy-MM-dd"));
-            if (!spair.Keys.Contains("打印日期"))
+            if (spair.Keys.Contains("打印日期"))
             {
                 spair.Remove("打印日期");
             }
             spair.Add("打印日期", System.DateTime.Now.ToString("yyyy-MM-dd"));
-            if (!spair.Keys.Contains("打印时间"))
+            if (spair.Keys.Contains("打印时间"))
             {
                 spair.Remove("打印时间");
             }
