@@ -130,17 +130,17 @@ namespace Wire
             }
             info.Add("包胶布", isTape);
 
-            if (!info.Keys.Contains("制作日期"))
+            if (info.Keys.Contains("制作日期"))
             {
                 info.Remove("制作日期");
             }
             info.Add("制作日期", System.DateTime.Now.ToString("yyyy-MM-dd"));
-            if (!info.Keys.Contains("打印日期"))
+            if (info.Keys.Contains("打印日期"))
             {
                 info.Remove("打印日期");
             }
             info.Add("打印日期", System.DateTime.Now.ToString("yyyy-MM-dd"));
-            if (!info.Keys.Contains("打印时间"))
+            if (info.Keys.Contains("打印时间"))
             {
                 info.Remove("打印时间");
             }
