@@ -266,7 +266,7 @@ namespace Wire
 
             if (wireCollect.Count > 0)
             {
-                for (int i = 0; i < wireCollect.Count; i++)
+                for (int i = 0; i < Math.Max(wireCollect.Count, matCollect.Count); i++)
                 {
                     // Records where each page starts; connector placement uses page 0.
                     workStartPoint.Add(i, startPoint);
@@ -280,7 +280,7 @@ namespace Wire
 
                     var tempSth = new StringTable();
                     int tabCount = 0;
-                    foreach (var p in wireCollect[i])
+                    foreach (var p in (i < wireCollect.Count ? wireCollect[i] : new StringTable()))
                     {
                         // Keys get a 1-based row suffix such as 线号1..线号24 to match the numbered
                         // table attributes in the frame block.
