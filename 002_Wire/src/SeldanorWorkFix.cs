@@ -218,8 +218,8 @@ namespace Wire
         }
 
         /// <summary>
-        /// Draws one frame for every 24 wires; material rows are paged 8 per frame, and material
-        /// pages past the last wire page are not drawn when wires exist.
+        /// Draws one frame for every 24 wires; material rows are paged 8 per frame, and extra
+        /// frames are drawn when material pages outnumber wire pages.
         /// </summary>
         protected override void DrawTable()//绘制线材表，附件数据表，以及文本数据表
         {
@@ -298,7 +298,7 @@ namespace Wire
             if (wiretablerecord.Count > 0 )
             {
                 Dictionary<int, Point3d> draed = new Dictionary<int, Point3d>();
-                for(int i=0;i<wiretablerecord.Count;i++)//一个图形分页，每个图框都记录绘制引导点
+                for(int i=0;i<Math.Max(wiretablerecord.Count, mattablerecord.Count);i++)//一个图形分页，每个图框都记录绘制引导点
                 {
                     draed.Add(i,this.startPoint);//最末尾记录绘制指示点
                     // The frame block name and an origin insertion point overwrite the title-block
@@ -313,7 +313,7 @@ namespace Wire
                     StringTable wireindextable = new StringTable();
                     {
                         int j = 0;
-                        foreach (StringPair p in wiretablerecord[i])
+                        foreach (StringPair p in (i < wiretablerecord.Count ? wiretablerecord[i] : new StringTable()))
                         {
                             j++;
                             StringPair newpair = new StringPair();
