@@ -177,8 +177,8 @@ namespace Wire
             StringTable temtable = this.sourceContent ^ sp;
             
             // Terminals and seals are left out of the accessory list.
-            temtable.RemoveAll(p => p["名称"] == "端子");
-            temtable.RemoveAll(p => p["名称"] == "防水栓");
+            temtable.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+            temtable.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
             if (temtable.Count() > 0)
             {
