@@ -113,6 +113,7 @@ namespace Wire
             if (re1 != "")
             {
                 ed.WriteMessage("\n" + re1);
+                return;
             }
 
             _merge_wire_construct();
