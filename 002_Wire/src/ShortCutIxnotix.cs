@@ -348,7 +348,7 @@ namespace Wire
                 if (p.Keys.Contains("线径"))
                 {
                     string pp = p["线径"];
-                    if (isNum.Match(pp).Success)
+                    if (pp != "" && isNum.Match(pp).Success)
                     {
                         pNum = Double.Parse(pp);
                     }
@@ -361,7 +361,7 @@ namespace Wire
                 if (q.Keys.Contains("线径"))
                 {
                     string qq = q["线径"];
-                    if (isNum.Match(qq).Success)
+                    if (qq != "" && isNum.Match(qq).Success)
                     {
                         qNum = Double.Parse(qq);
                     }
