@@ -290,6 +290,7 @@ namespace Wire
                     {
                         // wire 打包失败
                         entitys.RemoveAt(0);
+                        _toBePack.RemoveAt(0);
                     }
                 }
                 else
