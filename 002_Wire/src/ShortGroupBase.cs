@@ -114,11 +114,10 @@ namespace Wire
 
                         if (sameWires.Count() >= 1)
                         {
-                            // TakeWhile stops at the first key in the list, so only the fields
-                            // that come before it in the record are copied. Field order matters
-                            // here.
+                            // Every field except the listed keys is copied, whatever its
+                            // position in the record.
                             one = new StringPair(
-                                 sameWires[0].TakeWhile(p =>
+                                 sameWires[0].Where(p =>
                                      new List<string>() {
                                          "线号", "E1", "E2",
                                          "块名", "插入点X", "插入点Y","Ha-Dl"
