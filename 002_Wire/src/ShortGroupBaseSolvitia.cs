@@ -219,9 +219,9 @@ namespace Wire
                                 else
                                 {
                                     Application.ShowAlertDialog("当前短路点超出短路工艺卡外框，请核查！");
-                                    if (AllObject.Count > 0)
+                                    if (tmp_blockPackIn.Count > 0)
                                     {
-                                        AllObject.RemoveAt(0);
+                                        tmp_blockPackIn.RemoveAt(0);
                                     }
                                 }
 
