@@ -181,8 +181,8 @@ namespace Wire
         List<EntityPack> Epaks = new List<EntityPack>();
         EntityPack NoEp;
         // Each successful pack adds one page and moves the next frame 310 units down. The loop
-        // ends only when Pack empties Noinshorts; the failure branch removes from allshortids, not
-        // Noinshorts.
+        // ends when Noinshorts is empty; the failure branch moves the first group of Noinshorts to
+        // the groups that did not fit.
         while (Noinshorts.Count() > 0)
        {
             NoEp = new EntityPack();
@@ -200,9 +200,10 @@ namespace Wire
             else
             {
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("当前短路点超出短路工艺卡外框，请核查！");
-                if (allshortids.Count > 0)
+                if (Noinshorts.Count > 0)
                 {
-                    allshortids.RemoveAt(0);
+                    inshorts.Add(Noinshorts[0]);
+                    Noinshorts.RemoveAt(0);
                 }
             }
         }
