@@ -713,7 +713,7 @@ namespace Wire
                 //绘制辅助、绝缘长度
                 string str = "";
                 Point3d _strpos, _drpos;
-                _strpos = new Point3d(); _drpos = new Point3d();
+                _strpos = new Point3d(); _drpos = _coord;
                 _strpos = _coord;
                 if (_short_info.Keys.Contains("辅助") && _short_info["辅助"] != "")                
                 {
