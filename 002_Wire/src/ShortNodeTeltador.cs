@@ -538,9 +538,13 @@ namespace Wire
                         list = (this._wire_info ^ new string[5] { "线号", "线种", "线径", "颜色", "裁线长度" }.ToList()).ToList();
                     }
                 }
-                // list is indexed without a size check. It stays empty when _wire_info has no
-                // usable "线号" value, and then these index accesses throw.
-                if (this.colorDict != null && this.colorDict != null)
+                // list stays empty when _wire_info has no usable "线号" value, and then no wire
+                // text is drawn.
+                if (list.Count == 0)
+                {
+                    return;
+                }
+                if (this.colorDict != null && list.Count > 3)
                 {
                     list[3] = this.colorDict.ecColorTrans(list[3]);
                 }
