@@ -212,7 +212,7 @@ namespace Wire
                 foreach (StringPair each in spinWires)
                 {
                     // Every core in the group gets the same path length under the key 组长度.
-                    each.Add("组长度", len.ToString());  
+                    each["组长度"] = len.ToString();  
                 }
             }
             // Each pass keeps only the cores whose direction couldn't be told; once a pass
