@@ -188,7 +188,7 @@ namespace Wire
                 }
                 //绞后长度
                 List<string> zxsrl = wire ^ new List<string>(){"长度", "加余量1", "加余量2"};
-                wjczd = zxsrl.Select(p => double.Parse(p)).Aggregate((n, p) => n += p);
+                wjczd = zxsrl.Select(p => string.IsNullOrEmpty(p) ? 0 : double.Parse(p)).Aggregate((n, p) => n += p);
                 // Twisted length is the sum shifted by half the tolerance band, e.g. 500+10+10
                 // with +6/-2 gives 520+(6-2)/2 = 522.
                 wjczd += (zgc - fgc) / 2;
@@ -221,13 +221,16 @@ namespace Wire
                 //判断线芯类型属性
                 string lxxz = "";
                 // Shape is "T" plus the last character of the wire number's part before the first
-                // '.'. With no '.', lxxz stays empty and Substring throws.
+                // '.'. With no '.', the shape stays empty.
                 if (tmPL.IndexOf('.') > -1)
                 {
                     lxxz = tmPL.Split('.')[0];
                 }
-                lxxz = lxxz.Substring(lxxz.Length - 1, 1);
-                lxxz = "T" + lxxz;
+                if (lxxz.Length > 0)
+                {
+                    lxxz = lxxz.Substring(lxxz.Length - 1, 1);
+                    lxxz = "T" + lxxz;
+                }
                 wireInfo.Add("形状");
                 wirevalue.Add(lxxz);
 
