@@ -262,11 +262,11 @@ namespace Wire
             #endregion 1.1分割清单过长表格
             #region 2.插入块
             Dictionary<int, Point3d> innerBorderBaseInsertPoint = new Dictionary<int, Point3d>();//每张页面的底层起始点的初始化0,记录插入点
-            // With wire pages, the material pages are paired by index; material pages beyond the
-            // wire page count are not drawn in this branch.
+            // With wire pages, the material pages are paired by index; the sheet count is the
+            // larger of the wire page count and the material page count.
             if (pageTables.Count > 0)
             {
-                for (int num = 0; num < pageTables.Count; num++)
+                for (int num = 0; num < Math.Max(pageTables.Count, pageNames.Count); num++)
                 {
                     innerBorderBaseInsertPoint.Add(num, startPoint);
                     //插入外框
@@ -279,7 +279,7 @@ namespace Wire
 
                     StringTable ptable = new StringTable();
                     int pCount = 0;
-                    foreach (StringPair pline in pageTables[num])
+                    foreach (StringPair pline in (num < pageTables.Count ? pageTables[num] : new StringTable()))
                     {
                         pCount++;
                         StringPair paircache = new StringPair();

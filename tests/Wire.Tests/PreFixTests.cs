@@ -49,6 +49,7 @@ namespace Wire.Tests
         private static readonly string Definitions = string.Join(",", Block("连接器", "{\"type\":\"Line\",\"start\":[0,0],\"end\":[20,0]}," + Defs("位置", "工位", "名称", "编码")),
             Block("电线", "{\"type\":\"Line\",\"start\":[0,0],\"end\":[0,-15]}," + Defs("线号", "位置", "工位", "颜色", "孔位")),
             Block("附件", "{\"type\":\"Circle\",\"center\":[0,0],\"radius\":1}," + Defs("名称", "位置", "编码", "供应商")),
+            Block("零件", Defs("名称", "位置", "编码")),
             Block("SEHUAN", "{\"type\":\"Circle\",\"center\":[0,-3],\"radius\":1.5}"));
 
         private static string Colour(string code, string name, int aci) { return "<item><英文代号>" + code + "</英文代号><中文>" + name + "</中文><ACI色码值>" + aci + "</ACI色码值></item>"; }
@@ -82,6 +83,7 @@ namespace Wire.Tests
             file("大连分装图", frame(Defs("图号", "工位", "页码", "总页", "线号1", "颜色1")));
             file("耐普分装外框", frame(Defs("图号", "工位", "页码", "总页")));
             file("万润预装外框", frame(Defs("图号", "工位", "名称1", "编码1", "名称2", "编码2")));
+            file("长春正扬预装外框", frame(Defs("名称1", "编码1", "汇总1")));
             file("C001后视图", Block("*Model_Space", "{\"type\":\"Polyline\",\"points\":[[0,0],[24,0],[24,12],[0,12]],\"closed\":true}," +
                 "{\"type\":\"Line\",\"start\":[12,0],\"end\":[12,12]},{\"type\":\"Text\",\"text\":\"1\",\"position\":[5,5],\"height\":2}," +
                 "{\"type\":\"Text\",\"text\":\"2\",\"position\":[17,5],\"height\":2}"));
@@ -232,6 +234,17 @@ namespace Wire.Tests
             Assert.DoesNotContain("[messagebox]", output);
             Assert.All(lines, l => Assert.Contains(Drawn(output), d => d.Contains(l)));
             Assert.DoesNotContain(Drawn(output), d => d.Contains("block=预装") || d.Contains("线号=302"));
+        }
+
+        [Fact]
+        public void MaterialPagesBeyondTheWirePagesGetTheirOwnFrames()
+        {
+            // code 33 lists 17 materials a frame: W1's connectors P2 and P3 and 16 parts at P2 need two
+            // frames for its one page of wires, W2 one
+            string parts = string.Join(",", Enumerable.Range(1, 16).Select(i => Insert("零件", 60, 20, Attrs("名称", "卡扣", "位置", "P2", "编码", "K-" + i))));
+            string[] frames = Drawn(Host("33", Script("(wire:sharp-prefix \"" + Xml + "\")"), Entities() + "," + parts)).Where(l => l.Contains("block=长春正扬预装外框")).ToArray();
+            Assert.Equal(3, frames.Length);
+            Assert.Contains(frames, l => l.EndsWith("名称1=卡扣 编码1=K-16 汇总1=1"));
         }
 
         [Fact]
