@@ -197,9 +197,9 @@ namespace Wire
                 }
             }
 
-            // A tube position such as "P1/P2" names several positions; the tube is added once per
-            // matching position, so a tube spanning two connectors of this station appears twice
-            // and its quantity counts twice.
+            // A tube position such as "P1/P2" names several positions; the tube is added once when
+            // any of them matches and the position loop above has not added it, so a tube spanning
+            // two connectors of this station counts once.
             List<String> gzp = new List<string> { };
             foreach (var item in Gzlist)
             {
@@ -220,7 +220,8 @@ namespace Wire
                     {
                         if (posits.Contains(pit))
                         {
-                            MatInfo.Add(item);
+                            if (!MatInfo.Contains(item)) MatInfo.Add(item);
+                            break;
                         }
                     }
                 }
@@ -308,13 +309,13 @@ namespace Wire
 
         /// <summary>
         /// True when every character is an ASCII digit 0 to 9; an empty string gives true.
-        /// Convert.ToByte throws for characters above 255.
+        /// Characters above 255 give false.
         /// </summary>
         public bool bolNum(string temp)
         {
             for (int i = 0; i < temp.Length; i++)
             {
-                Byte tempByte = System.Convert.ToByte(temp[i]);
+                int tempByte = temp[i];
                 if ((tempByte < 48) || (tempByte > 57)) return false;
             }
             return true;
@@ -398,10 +399,10 @@ namespace Wire
             Dictionary<int, Point3d> points = new Dictionary<int, Point3d>();
             if (wireTables.Count > 0)
             {
-                // One frame is drawn per wire page; material pages beyond the wire page count are
-                // not drawn in this branch, and wire pages past the material pages get an empty
-                // material section.
-                for (int k = 0; k < wireTables.Count; k++)
+                // One frame is drawn per wire or material page, whichever count is larger; pages
+                // past the wire pages get an empty wire section, and wire pages past the material
+                // pages get an empty material section.
+                for (int k = 0; k < Math.Max(wireTables.Count, accTables.Count); k++)
                 {
                     // 有线表
                     points.Add(k, startPoint);
@@ -419,7 +420,7 @@ namespace Wire
 
                     int index = 0;
 
-                    foreach (var item in wireTables[k])
+                    foreach (var item in k < wireTables.Count ? wireTables[k] : new Fenbevia.StringTable())
                     {
                         index++;
                         Fenbevia.StringPair TB = new Fenbevia.StringPair();
