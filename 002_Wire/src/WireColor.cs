@@ -335,12 +335,13 @@ namespace Wire
                     }
                     else if (colorString.Length == 3)
                     {
-                        // Three characters with a shade marker split as two plus one, which
-                        // assumes the shade pair comes first.
+                        // Three characters with a shade marker split as two plus one when the
+                        // shade pair comes first, otherwise as one plus two.
                         if (colorString.IndexOf("浅") != -1 || colorString.IndexOf("深") != -1)
                         {
-                            colorliststring.Add(colorString.Substring(0, 2));
-                            colorliststring.Add(colorString.Substring(2, 1));
+                            int cut = (colorString[0] == '浅' || colorString[0] == '深') ? 2 : 1;
+                            colorliststring.Add(colorString.Substring(0, cut));
+                            colorliststring.Add(colorString.Substring(cut));
                         }
                         else
                         {
@@ -351,7 +352,15 @@ namespace Wire
                     {
                         // Splitting on an empty pattern yields one entry per character plus empty
                         // ends, which are removed below.
-                        colorliststring = Regex.Split(colorString, "").ToList();
+                        if (colorString.Length == 4 && (colorString[0] == '浅' || colorString[0] == '深') && (colorString[2] == '浅' || colorString[2] == '深'))
+                        {
+                            colorliststring.Add(colorString.Substring(0, 2));
+                            colorliststring.Add(colorString.Substring(2, 2));
+                        }
+                        else
+                        {
+                            colorliststring = Regex.Split(colorString, "").ToList();
+                        }
                     }
                 }
                 else
