@@ -223,14 +223,15 @@ namespace Wire
                     frame.vertical = true;
                     sum = entsToPack.Count();//记录外框前页数
                     // If even the first card does not fit, that card is dropped after the alert so
-                    // the loop cannot spin forever on it. Its index is not removed from _toBePack,
-                    // so later pages may take wire rows from the wrong card.
+                    // the loop cannot spin forever on it. Its index is removed from _toBePack too,
+                    // so later pages take wire rows from their own cards.
                     if (!frame.Pack(entsToPack))
                     {
                         Application.ShowAlertDialog("当前短路点超出短路工艺卡外框，请核查！");
                         if (entsToPack.Count() > 0)
                         {
                             entsToPack.RemoveAt(0);
+                            _toBePack.RemoveAt(0);
                         }
                         continue;
                     }
