@@ -269,6 +269,11 @@ namespace Wire
                     break;
                 }
             }
+            // Lengths below are accumulated away from 位置1, as in _path_node_dist.
+            if (nodes[0] == route["位置2"])
+            {
+                nodes.Reverse();
+            }
 
             // 获得第一个短接点（就是最靠近起点的点）
             string first_short_node = cutStartPoint.Last();
@@ -285,7 +290,7 @@ namespace Wire
             }
             List<List<string>> first_nodes = pre_cuts_wires.Select(p => Regex.Split(p["途径"], "-").ToList()).ToList();
 
-            string next_node = cutStartPoint[cutStartPoint.Count - 1];
+            string next_node = cutStartPoint.Count > 1 ? cutStartPoint[cutStartPoint.Count - 2] : "";
             if (first_nodes.FindAll(p => p.Contains(next_node)).Count > 0)
             {
                 first_cutStartPoint = first_short_node;
@@ -304,13 +309,14 @@ namespace Wire
             }
             List<List<string>> second_nodes = post_cuts_wires.Select(p => Regex.Split(p["途径"], "-").ToList()).ToList();
 
-            string next_node2 = cutEndPoint[cutEndPoint.Count - 1];
+            string next_node2 = cutEndPoint.Count > 1 ? cutEndPoint[cutEndPoint.Count - 2] : "";
             if (second_nodes.FindAll(p => p.Contains(next_node2)).Count > 0)
             {
                 second_cutStartPoint = second_short_node;
             }
 
-            // A splice counts as a tail when another wire through it also reaches it; tails at
+            // A splice counts as a tail when a wire joined at it also runs through the node before
+            // it on this route; tails at
             // both ends leave no single direction to measure from.
             if (first_cutStartPoint != "" && second_cutStartPoint != "")
             {
