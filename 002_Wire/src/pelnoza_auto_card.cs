@@ -230,9 +230,9 @@ namespace Wire
                 insert_table = new StringPair(new string[]{"块名"}, new string[]{"护套线工艺卡外"});
             }
             List<EntityPack> packed = new List<EntityPack>();
-            // Fills one frame at a time, each 100 units below the last, until every card's
+            // Fills one frame at a time, each 300 units below the last, until every card's
             // entities have been placed.
-            for (Point3d minCorner = new Point3d(startPoint.X, startPoint.Y, startPoint.Z); entitys.Count > 0; minCorner -= new Vector3d(0, 100, 0))
+            for (Point3d minCorner = new Point3d(startPoint.X, startPoint.Y, startPoint.Z); entitys.Count > 0; minCorner -= new Vector3d(0, 300, 0))
             {
                 EntityPack pack = new EntityPack();
                 pack.outFrame = insert_table;
