@@ -124,6 +124,7 @@ namespace Wire
                     // With no match the field is set empty.
                     if (pair.Keys.Contains("端子1") && pair["端子1"]!="")
                     {
+                        pair.Remove("拉力1");
                         if (spXxfx.Keys.Contains("拉力1") && spXxfx["拉力1"] != "" && pair["端子1"] == spXxfx["端子1"])
                         {
                             pair.Add("拉力1",spXxfx["拉力1"]);
@@ -139,6 +140,7 @@ namespace Wire
                     }
                     if (pair.Keys.Contains("端子2") && pair["端子2"] != "")
                     {
+                        pair.Remove("拉力2");
                         if (spXxfx.Keys.Contains("拉力1") && spXxfx["拉力1"] != "" && pair["端子2"] == spXxfx["端子1"])
                         {
                             pair.Add("拉力2", spXxfx["拉力1"]);
