@@ -170,7 +170,11 @@ namespace Wire
                 {
                     card.Draw();
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    ed.WriteMessage("\n" + ex.Message);
+                    continue;
+                }
                 this.cards.Add(card);
             }
         }
