@@ -546,7 +546,7 @@ namespace Wire
             }
 
             List<string> wire_infor = new List<string>();
-            if (_wire_info.Count() > 0)
+            if (_wire_info.Count() > 0 && _wire_info.Keys.Contains("线号") && _wire_info["线号"] != "")
             {
                 if (_wire_info.Keys.Contains("线号") && _wire_info["线号"] != "")
                 {
