@@ -178,8 +178,8 @@ public class text
                     // bounding box; for text the X span is its width.
                     var h = ent.GeometricExtents.MaxPoint.X - ent.GeometricExtents.MinPoint.X; h = Math.Abs(h);
                     var w = ent.GeometricExtents.MaxPoint.Y - ent.GeometricExtents.MinPoint.Y; w = Math.Abs(w);
-                    ed.WriteMessage("文字高度为:" + h);
-                    ed.WriteMessage("文字宽度为:" + w);
+                    ed.WriteMessage("文字高度为:" + w);
+                    ed.WriteMessage("文字宽度为:" + h);
                     // The printed range is the extents' min and max corners, not the text
                     // insertion point.
                     ed.WriteMessage("文字插入点为:" + ent.GeometricExtents.MinPoint + "-" + ent.GeometricExtents.MaxPoint);

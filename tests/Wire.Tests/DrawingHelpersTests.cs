@@ -34,7 +34,7 @@ namespace Wire.Tests
             string output = Drawing.Run("bounds", "A4,A5");
             Assert.Contains("文字插入点为:(4,4,0)-(5.2,6,0)", output);
             Assert.Contains("文字插入点为:(14,4,0)-(16.4,6,0)", output);
-            Assert.Contains("文字高度为:2.4", output);
+            Assert.Contains("文字高度为:2文字宽度为:2.4", output);
         }
 
         private const string Table =
