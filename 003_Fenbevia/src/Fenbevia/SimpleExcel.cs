@@ -249,7 +249,7 @@ namespace Fenbevia
                 //表头数据
                 XlsRow head_r = new XlsRow();
                 // The title spans as many columns as the first body row; an empty content list
-                // throws here, and the catch below does not catch that exception.
+                // throws here, and the catch below returns the failure message.
                 int tmpi = content[0].Count;
                 head_r.AddCL(new XlsColume(head, tmpi));
                 sheet1.AddRow(head_r);
@@ -276,7 +276,7 @@ namespace Fenbevia
                 excellocation = excellocation + ".xls"; 
                 return ToFile(excellocation, xlsmodel);
             }
-            catch (Autodesk.AutoCAD.Runtime.Exception ex)
+            catch (System.Exception ex)
             {
                 return "未能将BOM输出到EXCEL文件";
             }
