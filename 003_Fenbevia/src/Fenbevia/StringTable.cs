@@ -117,9 +117,10 @@ namespace Fenbevia
             StringPair target)
         {
             // Union compares whole key-value pairs, so the same key with two different values
-            // survives both and ToDictionary throws; identical pairs collapse to one.
+            // survives both and the value from pair is kept; identical pairs collapse to one.
             Dictionary<string, string> dict = pair.Union(target)
-                .ToDictionary(p => p.Key, p => p.Value);
+                .GroupBy(p => p.Key)
+                .ToDictionary(g => g.Key, g => g.First().Value);
 
             StringPair newPair = new StringPair(dict);
 
@@ -178,7 +179,7 @@ namespace Fenbevia
 
                     // A shorter unique count means the two lists share at least one string, e.g.
                     // [a,b] and [b,c] give 3 unique of 4.
-                    if (Uniq(mergelist).Count < strlist.Count + source[i].Count)
+                    if (Uniq(mergelist).Count < Uniq(strlist).Count + Uniq(source[i]).Count)
                     {
                         // strlist is the list object taken from source, so the first merge appends
                         // into the caller's inner list before Uniq replaces it with a copy.
