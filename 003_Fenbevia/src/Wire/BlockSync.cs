@@ -268,7 +268,7 @@ namespace Wire
                 dt = DateTime.FromOADate(rrr);//还原儒略日值
                 // ToLocalTime treats the unspecified-kind value as UTC and shifts it by the
                 // machine's offset.
-                ret.Add(new TypedValue((int)5005, dt.ToLocalTime()));
+                ret.Add(new TypedValue((int)5005, dt.ToLocalTime().ToString()));
             }
             catch (Exception e)
             {
