@@ -21,6 +21,8 @@ namespace Wire.Tests
             Assert.Equal(
                 "\n( \"#document\"\n( \"order\"( \"attribExpress\"  (\"no\" . \"A1\")  )" +
                 "\n( \"part\"\n( \"#text\" . \"W-1\" ) )\n( \"qty\"\n( \"#text\" . \"2\" ) ) ) )", text);
+            // an empty element gives an empty text
+            Assert.Equal("\n( \"#document\"\n( \"a\" . \"\" ) )", (string)Lisp.Call("wire:erp-parse-xml", Bytes("<a/>")).AsArray().Single().Value);
         }
 
         [Fact]
@@ -29,6 +31,7 @@ namespace Wire.Tests
             TypedValue[] args = Bytes("<a>x\"y</a>").Select(v => v.Value.ToString() == "120" ? Lisp.Text("376") : v).ToArray();
             string text = (string)Lisp.Call("wire:erp-parse-xml", args).AsArray().Single().Value;
             Assert.Contains("( \"#text\" . \"x\\\"y\" )", text);
+            Assert.Contains("( \"#text\" . \"D:\\\\\" )", (string)Lisp.Call("wire:erp-parse-xml", Bytes("<a>D:\\</a>")).AsArray().Single().Value);
         }
 
         [Fact]

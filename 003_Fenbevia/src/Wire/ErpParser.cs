@@ -72,11 +72,11 @@ namespace Wire
         }
 
         /// <summary>
-        /// Only double quotes are escaped. Backslashes pass through unchanged.
+        /// Backslashes and double quotes are escaped.
         /// </summary>
         protected static string Quote(string org)
         {
-            var replaced = org.Replace("\"", "\\\"");
+            var replaced = org.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
             return "\"" + replaced + "\"";
         }
@@ -115,8 +115,8 @@ namespace Wire
 
             if (attribStr.Length == 0 && subNodeStr.Length == 0)
             {
-                // A leaf element without text gives a null Value, and Quote then throws on it.
-                return "\n( " + Quote(node.Name) + " . " + Quote(node.Value) + " )";
+                // A leaf element without text gives a null Value, which is emitted as an empty string.
+                return "\n( " + Quote(node.Name) + " . " + Quote(node.Value ?? "") + " )";
             }
             else
             {
