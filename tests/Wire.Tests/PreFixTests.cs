@@ -169,8 +169,11 @@ namespace Wire.Tests
             Assert.Equal(new[] { "绿", "黄" }, WireColor.ColorSplit("绿/黄"));
             Assert.Equal(new[] { "红", "红" }, WireColor.ColorSplit("红"));
             Assert.Equal(new[] { "G", "Y" }, WireColor.ColorSplit("GY"));
-            // names become codes and back; a separator is only kept between letters
-            Assert.Equal("GY", colours.ecColorTrans2("绿/黄"));
+            // a shade marker belongs to the colour after it
+            Assert.Equal(new[] { "白", "浅蓝" }, WireColor.ColorSplit("白浅蓝"));
+            Assert.Equal(new[] { "浅蓝", "深绿" }, WireColor.ColorSplit("浅蓝深绿"));
+            // names become codes and back, keeping the separator
+            Assert.Equal("G/Y", colours.ecColorTrans2("绿/黄"));
             Assert.Equal("绿/黄", colours.ecColorTrans("G/Y"));
             Fenbevia.StringPair parsed = colours.RecordColorParse(new Fenbevia.StringPair(new[] { "线号", "颜色" }, new[] { "102", "G/Y" }));
             Assert.Equal(new[] { "G", "Y", "3", "2" }, new[] { "颜色1", "颜色2", "主色1", "辅色1" }.Select(k => parsed[k]).ToArray());
@@ -273,7 +276,7 @@ namespace Wire.Tests
             string[] drawn = Drawn(rear);
             Assert.Contains(drawn, l => l.StartsWith("Polyline") && l.EndsWith("from (350,-342,0) to (350,-342,0)"));
             Assert.Contains(drawn, l => l.EndsWith("block=万润预装 at (356,-336,0) 线号=101 颜色=R 斜杠= 颜色1=R 颜色2="));
-            Assert.Contains(drawn, l => l.EndsWith("block=万润预装 at (368,-336,0) 线号=102 颜色=GY 斜杠=/ 颜色1=G 颜色2=Y"));
+            Assert.Contains(drawn, l => l.EndsWith("block=万润预装 at (368,-336,0) 线号=102 颜色=G/Y 斜杠=/ 颜色1=G 颜色2=Y"));
             Assert.Contains(drawn, l => l.EndsWith("block=万润预装 at (36,-336,0) 线号=201 颜色=B 斜杠= 颜色1=B 颜色2="));
             // a rear view file that is missing gives nothing back, which the code alerts
             Assert.Contains("[alert] 解析本地CAD后视图各孔位坐标失败！", rear);

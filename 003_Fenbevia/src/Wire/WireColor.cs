@@ -117,11 +117,11 @@ namespace Wire
         //中文转英文代号,如：‘绿/黄’转‘G/Y’ 这个需要调用_chinese_to_english，需要考虑拆分
         {
             string separator = "";
-            if (Regex.IsMatch(colorString, @"[a-zA-Z]/[a-zA-Z]"))
+            if (Regex.IsMatch(colorString, @"./."))
             {
                 separator = "/";
             }
-            if (Regex.IsMatch(colorString, @"[a-zA-Z]-[a-zA-Z]"))
+            if (Regex.IsMatch(colorString, @".-."))
             {
                 separator = "-";
             }
@@ -315,8 +315,15 @@ namespace Wire
                 else if (colorString.Length == 3 && (colorString.IndexOf("浅") != -1 || colorString.IndexOf("深") != -1))
                 {
                     //三个字符，且有浅或深修饰符
-                    colorlist.Add(colorString.Substring(0,2));
-                    colorlist.Add(colorString.Substring(2, 1));
+                    int cut = (colorString[1] == '浅' || colorString[1] == '深') ? 1 : 2;
+                    colorlist.Add(colorString.Substring(0, cut));
+                    colorlist.Add(colorString.Substring(cut));
+                }
+                else if (colorString.Length == 4 && (colorString[0] == '浅' || colorString[0] == '深') && (colorString[2] == '浅' || colorString[2] == '深'))
+                {
+                    //四个字符，两种颜色都有浅或深修饰符
+                    colorlist.Add(colorString.Substring(0, 2));
+                    colorlist.Add(colorString.Substring(2, 2));
                 }
                 else 
                 {
