@@ -228,8 +228,8 @@ namespace Wire
             string firstTail = "";
             string secondTail = "";
 
-            // This route is used in stored order and is not reoriented toward 位置1, unlike
-            // _path_node_dist.
+            // This route is walked in stored order here; the distance loop below orients it to
+            // start from 位置1, like _path_node_dist.
             var path = Regex.Split(wireDescrib["途径"], "-", RegexOptions.None).ToList();//分割出途径各个节点
             // Walks forward to the first shortcut node. If none is found, Documents ends at the
             // last route node.
@@ -243,8 +243,7 @@ namespace Wire
                 }
             }
 
-            // The reversal is also used later by the distance loop, so lengths are accumulated
-            // from the original last node.
+            // The route is walked again from its original last node.
             path.Reverse();
             foreach (var node in path)
             {
@@ -273,9 +272,9 @@ namespace Wire
                 .ToList();//each wire has own path cost
 
 
-            next_node = Documents[Documents.Count - 1];
+            next_node = Documents.Count > 1 ? Documents[Documents.Count - 2] : "";
             // The first shortcut node counts as a tail only if some joined wire's route passes
-            // through it.
+            // through the node before it.
             if (pathcount.FindAll(p => p.Contains(next_node)).Count > 0)
             {
                 firstTail = first_short_node; //find the target node postion e1
@@ -298,7 +297,7 @@ namespace Wire
                 .ToList();//each wire has own path cost
 
 
-            next_node2 = Documents2[Documents2.Count - 1];
+            next_node2 = Documents2.Count > 1 ? Documents2[Documents2.Count - 2] : "";
             if (pathcount2.FindAll(p => p.Contains(next_node2)).Count > 0)
             {
                 secondTail = second_short_node; //find the target node postion e1
@@ -330,6 +329,11 @@ namespace Wire
             }
             var nodes = shortCut.Select(p => p["E1"]).ToList();
 
+            // Lengths are accumulated away from 位置1.
+            if (path[0] == wireDescrib["位置2"])
+            {
+                path.Reverse();
+            }
             var extendedDists = new Dictionary<string, double>();
             double extendedDist = 0;
             for (int pIdx = 1; pIdx < path.Count; pIdx++)
@@ -343,7 +347,7 @@ namespace Wire
                 }
                 double L = double.Parse(nodeDist["L"]);
                 extendedDist += L;
-                // The summed margin lands only on the final node of the reversed route.
+                // The summed margin lands only on the final node of the route.
                 if (pIdx == path.Count - 1)
                 {
                     extendedDist += rateExt1;
@@ -358,8 +362,7 @@ namespace Wire
                 dists.Add(item.Key, item.Value.ToString());
             }
 
-            // 位置1 is fixed at 0 even though accumulation started from the reversed route's first
-            // node.
+            // 位置1 is the origin with distance 0.
             dists.Add(wireDescrib["位置1"], "0.0");
             return new StringPair(nodes, dists ^ nodes);
         }
