@@ -44,7 +44,7 @@ namespace Wire
         private void _merge_wire_construct()
         {
             // Construct numbers are added to the wire rows in place; a row that already has "构成号"
-            // is not checked here, unlike the sheath version.
+            // keeps it, as in the sheath version.
             IEnumerator<StringPair> ieSp = wireContent.GetEnumerator();
             while (ieSp.MoveNext())
             {
@@ -53,7 +53,7 @@ namespace Wire
 
                 StringPair sp = wireConstruct.Find(p => p.Keys.Contains("线号") && p["线号"] == Code);
 
-                if (sp != null)
+                if (sp != null && !ieSp.Current.Keys.Contains("构成号"))
                 {                   
                     ieSp.Current.Add("构成号", sp["构成号"]);
 

@@ -32,10 +32,9 @@ namespace Wire
                 // Indexing 线号 assumes every wire row has a wire number.
                 string Code = wires.Current["线号"];
                 findLine = wireConstruct.Find((p) => p.Keys.Contains("线号") && p["线号"] == Code);
-                if(findLine!=null)
+                // A row that already has 构成号 keeps it.
+                if(findLine!=null && !wires.Current.Keys.Contains("构成号"))
                 {
-                    // Add fails or duplicates if the row already has 构成号, so running Draw twice on
-                    // the same wireContent is not expected.
                     wires.Current.Add("构成号", findLine["构成号"]);
                 }
             }

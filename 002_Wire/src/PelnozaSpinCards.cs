@@ -41,10 +41,9 @@ namespace Wire
                 // Only the first construction row with a matching wire number is used; wires
                 // without a match get no construction number.
                 var sp = this.wireConstruct.Find(p => p.Keys.Contains("线号") && p["线号"] == Code);
-                if (sp != null)
+                // A wire row that already holds a construction number keeps it.
+                if (sp != null && !en.Current.Keys.Contains("构成号"))
                 {
-                    // Add is used without a check for an existing key, so each wire row is assumed
-                    // not to hold a construction number yet.
                     en.Current.Add("构成号", sp["构成号"]);
                 }
             }

@@ -36,8 +36,8 @@ namespace Wire
 
         /// <summary>
         /// Changes the shared wireContent rows in place; the sheath cards later read the same rows.
-        /// Every row has to contain 线号. Unlike the sheath version, this one does not check whether
-        /// 构成号 already exists.
+        /// Every row has to contain 线号. As in the sheath version, a row that already has 构成号
+        /// keeps it.
         /// </summary>
         private void _merge_wire_construct()
         {
@@ -49,7 +49,7 @@ namespace Wire
             {
                 string Code = ss.Current["线号"];
                 aa = wireConstruct.Find(p => p.Keys.Contains("线号") && p["线号"]==Code);
-                if (aa != null)
+                if (aa != null && !ss.Current.Keys.Contains("构成号"))
                 {
                     ss.Current.Add("构成号", aa["构成号"]);
                 }

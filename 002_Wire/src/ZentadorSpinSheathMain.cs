@@ -38,10 +38,10 @@ namespace Wire
                 var wire = enumerator.Current;
                 string code = wire["线号"];
                 var construct = wireConstruct.Find(p => p.Keys.Contains("线号") && p["线号"] == code);
-                if (construct != null)
+                // As in the sheath version, a row that already has 构成号 keeps it. A wire with no
+                // entry in the composition table gets no 构成号.
+                if (construct != null && !wire.Keys.Contains("构成号"))
                 {
-                    // Unlike the sheath version, this adds 构成号 without checking whether the row
-                    // already has one. A wire with no entry in the composition table gets no 构成号.
                     wire.Add("构成号", construct["构成号"]);
                 }
             }

@@ -43,10 +43,9 @@ namespace Wire
                 // matches is used.
                 StringPair item = wireConstruct.Find(p => p.Keys.Contains("线号") && p["线号"] == Code);
 
-                if (item != null)
+                // A row that already holds "构成号" keeps it.
+                if (item != null && !enumerator.Current.Keys.Contains("构成号"))
                 {
-                    // If a row already holds "构成号", this Add follows StringPair's rule for
-                    // duplicate keys. Running Draw twice adds the key a second time.
                     enumerator.Current.Add("构成号", item["构成号"]);
                 }
             }
