@@ -121,12 +121,12 @@ namespace Wire
         {
             string sp = "";
 
-            if (System.Text.RegularExpressions.Regex.IsMatch(colorString, "[a-zA-Z]/[a-zA-Z]"))
+            if (System.Text.RegularExpressions.Regex.IsMatch(colorString, "./."))
             {
                 sp = "/";
             }
 
-            if (System.Text.RegularExpressions.Regex.IsMatch(colorString, "[a-zA-Z]-[a-zA-Z]"))
+            if (System.Text.RegularExpressions.Regex.IsMatch(colorString, ".-."))
             {
                 sp = "-";
             }
