@@ -262,10 +262,10 @@ namespace Wire
             DateTime dt;
             try
             {
-                // FromOADate reads its argument as an OLE Automation date, which counts days from
-                // 30 Dec 1899; for example, 1.5 means 31 Dec 1899 at 12:00. It throws for values
-                // outside its range, and in that case an empty list is returned.
-                dt = DateTime.FromOADate(rrr);//还原儒略日值
+                // The Julian day number less 2415018.5, the Julian day of 30 Dec 1899, is an OLE
+                // Automation date; for example, 2415020.0 means 31 Dec 1899 at 12:00. FromOADate
+                // throws for values outside its range, and in that case an empty list is returned.
+                dt = DateTime.FromOADate(rrr - 2415018.5);//还原儒略日值
                 // ToLocalTime treats the unspecified-kind value as UTC and shifts it by the
                 // machine's offset.
                 ret.Add(new TypedValue((int)5005, dt.ToLocalTime().ToString()));
