@@ -614,9 +614,10 @@ namespace Wire
             {
 
                 responseFromServer = e.Message;
+                ret = new ResultBuffer();
+                ret.Add(new TypedValue((int)5005, responseFromServer));
             }
-            // Any failure returns an empty buffer. The message is kept in responseFromServer but
-            // is never returned.
+            // Any failure returns the message as text.
             return ret;
         }
         #endregion
