@@ -58,12 +58,11 @@ namespace Wire
 
 
         /// <summary>
-        /// Quotes a string for LISP, escaping embedded double quotes; backslashes are left as they
-        /// are.
+        /// Quotes a string for LISP, escaping embedded backslashes and double quotes.
         /// </summary>
         protected static string dc(string org)
         {
-            string a = org.Replace("\"", "\\\"");
+            string a = org.Replace("\\", "\\\\").Replace("\"", "\\\"");
             return "\"" + a + "\"";
         }
         /// <summary>
