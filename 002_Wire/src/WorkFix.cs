@@ -217,6 +217,7 @@ namespace Wire
             // the groups it places; otherwise this loop never ends.
             List<List<ObjectId>> ents = new List<List<ObjectId>>();
             ents = workfixlist;
+            List<List<ObjectId>> all = new List<List<ObjectId>>(workfixlist);
             EntityPack ep;
             
             while (ents.Count > 0)
@@ -237,9 +238,9 @@ namespace Wire
                     Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("当前工位信息超出预设边界，请核查！");
                     return;
                 }
-                // Adding a zero vector leaves firstpoint unchanged, so every pass packs from the
-                // same point.
-                firstpoint = firstpoint + new Vector3d(0, 0, 0);
+                // The next pass packs from the right of every group placed so far.
+                List<ObjectId> placed = all.Where(g => !ents.Contains(g)).SelectMany(g => g).ToList();
+                firstpoint = new Point3d(placed.MaxCorner().X, firstpoint.Y, firstpoint.Z);
             }
         }
     }
