@@ -127,12 +127,12 @@ namespace Wire
             List<double> list = new List<double>();
             foreach (StringPair pair in spinWire)
             {
-                // Length is the sum of the length and the three margin fields; any missing or
-                // non-numeric value throws in Parse.
+                // Length is the sum of the length and the three margin fields; a missing or empty
+                // value counts as 0, a non-numeric one throws in Parse.
                 List<string> numstr = pair ^ new string[] { "长度", "加余量1", "加余量2", "比例余量" };
                 // Aggregate throws on an empty sequence, so at least one of the four fields must
                 // be present.
-                list.Add(numstr.Select(p=>double.Parse(p)).Aggregate((n,p)=> n = n +p));
+                list.Add(numstr.Select(p=>string.IsNullOrEmpty(p) ? 0 : double.Parse(p)).Aggregate((n,p)=> n = n +p));
             }
             list.Sort();
             // The longest wire decides the length after twisting, e.g. 1200 and 1250 give "1250".

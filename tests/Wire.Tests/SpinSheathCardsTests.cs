@@ -166,6 +166,7 @@ namespace Wire.Tests
             string[] wires = (string[])Wires.Clone();
             wires[3] = wires[3].Replace(" 40 40 20", " 40 40 30");     // JX2.2 twisted at 30, its group at 20
             wires[8] = wires[8].Replace("P3-N1-P1", "P3-X9");          // HT2.2 shares no segment with HT2.1
+            wires[0] = wires[0].Replace(" 20 20 0 ", " 20 20 - ");     // JX1.1 without 比例余量
             Database db = Open("14", wires, out string wireTable, out _);
             string output = Gykjh(wireTable, "0,0");
 
@@ -173,6 +174,7 @@ namespace Wire.Tests
             Assert.Contains("护套线线号:HT2.2游离于护套线其它电线之外", output);
             var cards = Cards(db);
             Assert.Equal("30", cards[1].Tags["绞距"]);
+            Assert.Equal("850", cards[0].Tags["绞后长度"]);
             Assert.Equal(new[] { "HT1.1" }, cards.Where(c => c.Name == "护套线工艺卡").Select(c => c.Tags["线号1"]));
         }
 
