@@ -202,8 +202,8 @@ namespace Wire
             StringPair sp = new StringPair(keys, new[] { "附件", gx });
             StringTable curTable = sourceContent ^ sp;
             // Terminals and waterproof plugs are left out of the accessory labels.
-            curTable.RemoveAll(p => (p["名称"] == "端子"));
-            curTable.RemoveAll(p => (p["名称"] == "防水栓"));
+            curTable.RemoveAll(p => (p.Keys.Contains("名称") && p["名称"] == "端子"));
+            curTable.RemoveAll(p => (p.Keys.Contains("名称") && p["名称"] == "防水栓"));
             if (curTable.Count() > 0)
             {
                 //遍历表

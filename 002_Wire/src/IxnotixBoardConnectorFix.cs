@@ -102,8 +102,8 @@ namespace Wire
             // Attachments other than terminals and seals get their own single-item group in
             // allentitys, so each can be handled as a separate unit.
             StringTable temp = sourceContent ^ new StringPair(new[] { "块名", "位置" }, new[] { "附件", gx });
-            temp.RemoveAll(p => p["名称"] == "端子");
-            temp.RemoveAll(p => p["名称"] == "防水栓");
+            temp.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+            temp.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
 
             int N = temp.Count();

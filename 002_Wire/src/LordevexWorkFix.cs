@@ -160,8 +160,8 @@ namespace Wire
 
             //****所有带线属性的实体块排除掉def攻略数据中混有线属性块名的数据会被笼统的删除掉
             selected.RemoveAll(p => p.Keys.Contains("线号"));
-            selected.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "端子");
-            selected.RemoveAll(p => p["块名"] == "附件"&& p["名称"]== "防水栓");
+            selected.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "端子");
+            selected.RemoveAll(p => p["块名"] == "附件"&& p.Keys.Contains("名称") && p["名称"]== "防水栓");
 
             //进行汇总数量的筛选和计算
             //属性接个统计，汇总的数量
@@ -483,8 +483,8 @@ namespace Wire
             StringPair selector12 = new StringPair(key, value);
             StringTable result_left12 = sourceContent ^ selector12;
 
-            result_left12.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "端子");
-            result_left12.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "防水栓");
+            result_left12.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "端子");
+            result_left12.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
             if (result_left12.Count() > 0)
             {

@@ -136,8 +136,8 @@ namespace Wire
             var topquery = sourceContent ^ new StringPair(new[] { "块名", "位置" },new[] { "附件", gx });
             // Terminals and seal plugs are left out of the text list, so only the other
             // accessories get a line.
-            topquery.RemoveAll(p => p["名称"] == "端子");//不绘制端子
-            topquery.RemoveAll(p => p["名称"] == "防水栓");//不绘制防水栓
+            topquery.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");//不绘制端子
+            topquery.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");//不绘制防水栓
             if (topquery.Count() > 0)
             {
                 for (int i = 0; i < topquery.Count(); ++i)

@@ -373,11 +373,11 @@ namespace Wire
             //清除带线号的物料
             temp.RemoveAll(p => p.Keys.Contains("线号"));
             //清除不计数的物料
-            temp.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "端子");
+            temp.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "端子");
             //清除特定编码的物料
-            temp.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "防水栓");
+            temp.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "防水栓");
             //清除特定编码的物料
-            temp.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "防水堵");
+            temp.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "防水堵");
             //添加计数列
             //添加排序
             if (temp.Count() > 0)
@@ -385,8 +385,8 @@ namespace Wire
                 // Sorting by name keeps parts with the same name next to each other on the sheet.
                 temp.Sort((p, q) =>
                 {
-                    string str1 = p["名称"];
-                    string str2 = q["名称"];
+                    string str1 = p.Keys.Contains("名称") ? p["名称"] : "";
+                    string str2 = q.Keys.Contains("名称") ? q["名称"] : "";
                     return string.Compare(str1, str2);
                 });
             }

@@ -59,11 +59,11 @@ namespace Wire
             // Wire rows, terminals and seals are dropped, so the list shows only housings and the
             // other accessories.
             _wires.RemoveAll(p => p.Keys.Contains("线号"));
-            _wires.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "端子");
-            _wires.RemoveAll(p => p["块名"] == "附件" && p["名称"] == "防水栓");
+            _wires.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "端子");
+            _wires.RemoveAll(p => p["块名"] == "附件" && p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
             if (_wires.Count() > 0)
-                _wires.Sort((p, q) => string.Compare(p["名称"], q["名称"]));
+                _wires.Sort((p, q) => string.Compare(p.Keys.Contains("名称") ? p["名称"] : "", q.Keys.Contains("名称") ? q["名称"] : ""));
 
             StringTable mat = new StringTable();
 

@@ -249,8 +249,8 @@ namespace Wire
                     StringPair sealPair = new StringPair(new string[] { "块名", "位置" }, new string[] { "附件", posit });
                     StringTable seal = this.sourceContent ^ sealPair;
                     // Terminals and waterproof plugs are left out of the accessory lines.
-                    seal.RemoveAll(p => p["名称"] == "端子");
-                    seal.RemoveAll(p => p["名称"] == "防水栓");
+                    seal.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+                    seal.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
                     if (seal.Count() > 0)
                     {
                         for (int i = 0; i < seal.Count();++i )

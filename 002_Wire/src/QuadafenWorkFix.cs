@@ -348,8 +348,8 @@ namespace Wire
             StringTable wterm = sourceContent ^ p3;
             // Terminal and seal accessories are dropped here, so only other accessories at this
             // position are listed as label lines.
-            wterm.RemoveAll(p => p["名称"] == "端子");
-            wterm.RemoveAll(p => p["名称"] == "防水栓");
+            wterm.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+            wterm.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
             #region 有盲塞
             
             if (wterm.Count() > 0)

@@ -467,9 +467,9 @@ namespace Wire
                 allinfors.Add(coninfors);
             }
             StringTable termContent = sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "附件", posit });
-            // This indexer assumes every accessory row has a 名称 key.
-            termContent.RemoveAll(p=>p["名称"] == "端子");
-            termContent.RemoveAll(p => p["名称"] == "防水栓");
+            // Rows without a 名称 key are kept.
+            termContent.RemoveAll(p=>p.Keys.Contains("名称") && p["名称"] == "端子");
+            termContent.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
             if (termContent.Count() > 0)
             {
                 for (int i = 0; i < termContent.Count(); i++)

@@ -87,8 +87,8 @@ namespace Wire
             var st = sourceContent ^ new StringPair(new[] { "块名", "位置" }, new[] { "附件", gx });
             // Terminals and seals are removed by name. Only the remaining attachments at this
             // position are inserted as blocks.
-            st.RemoveAll(p => p["名称"] == "端子");
-            st.RemoveAll(p => p["名称"] == "防水栓");
+            st.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+            st.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
             if (st.Count() > 0)
             {

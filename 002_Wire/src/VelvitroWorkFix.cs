@@ -230,9 +230,9 @@ namespace Wire
             // 删除所有的线缆
             MatInfo.RemoveAll(p => p.Keys.Contains("线号"));
             // Wires, terminal accessories and waterproof plugs are left out of the material list;
-            // these filters index 名称 and 块名 directly, so every remaining row must carry both.
-            MatInfo.RemoveAll(p => (p["名称"] == "端子" && p["块名"] == "附件"));
-            MatInfo.RemoveAll(p => p["名称"] == "防水栓");
+            // these filters index 块名 directly, so every row must carry it. Rows without a 名称 key are kept.
+            MatInfo.RemoveAll(p => (p.Keys.Contains("名称") && p["名称"] == "端子" && p["块名"] == "附件"));
+            MatInfo.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
             // 按名称排序
             if (MatInfo.Count() > 0)
@@ -241,7 +241,7 @@ namespace Wire
                 // which fixes the material sequence numbers.
                 MatInfo.Sort((p, q) =>
                 {
-                    string x = p["名称"], y = q["名称"];
+                    string x = p.Keys.Contains("名称") ? p["名称"] : "", y = q.Keys.Contains("名称") ? q["名称"] : "";
                     return string.Compare(x, y);
                 });
             }

@@ -231,10 +231,9 @@ namespace Wire
             StringPair condition = new StringPair(new List<string> { "块名", "位置" }, new List<string> { "附件", gx });
             var casstb = sourceContent ^ condition;
 
-            // Terminals and seals are not labelled. Every attachment row must carry the "名称" key,
-            // or the lookup throws.
-            casstb.RemoveAll(p => p["名称"] == "端子");
-            casstb.RemoveAll(p => p["名称"] == "防水栓");
+            // Terminals and seals are not labelled. Rows without a "名称" key are kept.
+            casstb.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+            casstb.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
 
             if (casstb.Count() > 0)
             {

@@ -88,8 +88,8 @@ namespace Wire
             StringTable tempContent = sourceContent ^ deleteOthers; //有锁定数据的表
 
             //剔除端子和防水栓
-            tempContent.RemoveAll(p => p["名称"] == "端子");
-            tempContent.RemoveAll(p => p["名称"] == "防水栓");
+            tempContent.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "端子");
+            tempContent.RemoveAll(p => p.Keys.Contains("名称") && p["名称"] == "防水栓");
             if (tempContent.Count() > 0)
             {
                 for (int i = 0; i < tempContent.Count(); i++)
