@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
@@ -71,16 +72,15 @@ namespace Wire
             foreach (var group in lianjieqi_tograph / new List<string> { "名称", "编码" })
             {
                 var constr = lianjieqi_tograph ^ group;
-                // A missing, empty or non-integer 数量 counts as 1. A value such as "2.5" fails
-                // bolNum and adds 1, not 2.5.
+                // A missing, empty or non-numeric 数量 counts as 1; "2.5" adds 2.5.
                 Double g = constr.Sum(p => {
                     if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"]))
                     {
                         string num = p["数量"];
-                        var a = bolNum(num);
+                        var a = Double.TryParse(num, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out Double qty);
                         if(a)
                         {
-                            return Double.Parse(p["数量"]);
+                            return qty;
                         }
                         else
                         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
@@ -83,10 +84,10 @@ namespace Wire
             foreach (var item in t)
             {
                 StringTable t1 = one ^ item;
-                // Sums 数量 for each group; a missing, empty or non-digit value counts as 1. For
+                // Sums 数量 for each group; a missing, empty or non-numeric value counts as 1. For
                 // example, rows with "2", "" and "3A" give 2+1+1 = "4个".
                 item.Add("汇总", (from p in t1
-                              select ((p.Keys.Contains("数量") && (!string.IsNullOrEmpty(p["数量"]))) ? ((bolNum(p["数量"]))? double.Parse(p["数量"]):1):1)).Sum().ToString() + "个");
+                              select ((p.Keys.Contains("数量") && (!string.IsNullOrEmpty(p["数量"]))) ? ((double.TryParse(p["数量"], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty))? qty:1):1)).Sum().ToString() + "个");
             }
             //创建材料统计表
             StringTable listMat = new StringTable();

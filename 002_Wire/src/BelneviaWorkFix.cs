@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Data;
 
 using Autodesk.AutoCAD.DatabaseServices;
@@ -217,15 +218,15 @@ namespace Wire
             foreach (StringPair sp in illTable1)
             {
                 StringTable t = allMatsContent ^ sp;  //t为名称和供方编码相同的项
-                // A missing, empty or non-integer 数量 counts as 1. For example, quantities "2", "",
-                // "1.5" sum to 2+1+1 = 4.
+                // A missing, empty or non-numeric 数量 counts as 1. For example, quantities "2", "",
+                // "1.5" sum to 2+1+1.5 = 4.5.
                 double sum = t.Sum(p =>
                 {
                     if (p.Keys.Contains("数量") &&!String.IsNullOrEmpty(p["数量"]))
                     {
                         string stw=p["数量"];
-                        bool be=bolNum(stw);
-                        if(be)return double.Parse(p["数量"]);
+                        bool be=double.TryParse(stw, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
+                        if(be)return qty;
                         else return 1.0;
                     }
                     else return 1.0;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Fenbevia;
@@ -171,9 +172,8 @@ namespace Wire
             foreach (StringPair sp in jointconns)
             {
                 StringTable stemptable = conns ^ sp;
-                // A missing, empty or non-numeric quantity counts as 1, so "2.5" counts as 1
-                // because the dot fails the digit check.
-                double summer = stemptable.Sum(p=>{if (p.Keys.Contains("数量")&&!string.IsNullOrEmpty(p["数量"])) {string st=p["数量"];bool isValid = bolNum(st);if (isValid) {return double.Parse(p["数量"]);}else{return 1;};}else{return 1;}});
+                // A missing, empty or non-numeric quantity counts as 1; "2.5" counts as 2.5.
+                double summer = stemptable.Sum(p=>{if (p.Keys.Contains("数量")&&!string.IsNullOrEmpty(p["数量"])) {string st=p["数量"];bool isValid = double.TryParse(st, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);if (isValid) {return qty;}else{return 1;};}else{return 1;}});
                 sp.Add("汇总", summer.ToString());
                 temptable.Add(sp);
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Data.OleDb;
 using System.Linq;
+using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
@@ -178,16 +179,16 @@ namespace Wire
                 // summing.
                 StringTable _mt5 = _mt3_a ^ _i;
 
-				// A missing, empty or non-digit quantity counts as 1; for example, quantities "2",
+				// A missing, empty or non-numeric quantity counts as 1; for example, quantities "2",
 				// "", "x" sum to 4.
 				double sum = _mt5.Sum(p => { 
                     if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"]))
                     {
 						// 判断是否是个数字
 						string count = p["数量"];
-						bool bol = bolNum(count);
+						bool bol = double.TryParse(count, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                         if (bol == true ) {
-							return (double.Parse(p["数量"]));
+							return (qty);
 						}
 						else { return 1; }
 
@@ -209,7 +210,7 @@ namespace Wire
 		 */
 		public bool bolNum(string temp) {
 
-			// Only ASCII digits pass, so "1.5" and "-1" count as 1 above; an empty string passes,
+			// Only ASCII digits pass, so "1.5" and "-1" fail; an empty string passes,
 			// but callers screen empties first.
 			for (int i = 0; i < temp.Length; i++)
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -419,9 +420,9 @@ namespace Wire
             {
                 parttb = condata ^ t;
                 // The quantity total counts 1 for each block whose "数量" is missing, empty or not
-                // all digits. For example, "2", "x" and an empty value sum to 4. A decimal such as
-                // "1.5" is not all digits, so it also counts as 1.
-                double sum = parttb.Sum(p => { if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"])) { string num = p["数量"]; bool boo = bolNum(num); if (boo) { return double.Parse(p["数量"]); } else { return 1d; } } else { return 1d; } });
+                // a number. For example, "2", "x" and an empty value sum to 4. A decimal such as
+                // "1.5" counts as 1.5.
+                double sum = parttb.Sum(p => { if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"])) { string num = p["数量"]; bool boo = double.TryParse(num, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty); if (boo) { return qty; } else { return 1d; } } else { return 1d; } });
                 t.Add("汇总", sum.ToString());
                 temp.Add(t);
             }

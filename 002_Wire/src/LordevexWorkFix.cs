@@ -1,6 +1,7 @@
 using System;  
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -176,14 +177,14 @@ namespace Wire
                 //汇总数量
                 double sum = meg2.Sum(p =>
                 {
-                    // A quantity counts only when it is all digits; a missing, empty or
+                    // A quantity counts only when it is a number; a missing, empty or
                     // non-numeric quantity counts as 1, so "2" and "" together sum to 3.
                     if (p.Keys.Contains("数量")&&!string.IsNullOrEmpty(p["数量"]))
                     {
                         string shuliang = p["数量"];
-                        bool pdNum = bolNum(shuliang) ;
+                        bool pdNum = Double.TryParse(shuliang, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty) ;
                         if (pdNum)
-                          return Double.Parse(p["数量"]);
+                          return qty;
                         return 1.0;
                     }
                     else

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -399,13 +400,13 @@ namespace Wire
             {
                 StringTable key1 = (temp ^ key);
 
-                // A quantity made only of digits is summed as its number, and anything else counts
+                // A numeric quantity is summed as its number, and anything else counts
                 // as 1. For example, "2", "3" and "abc" give 6.
                 double count = key1.Sum(p =>
                                    {
                                        if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"]) &&
-                                         bolNum(p["数量"]))//判断是否只为数字
-                                           return double.Parse(p["数量"]);
+                                         double.TryParse(p["数量"], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty))//判断是否为数字
+                                           return qty;
                                        else
                                            return 1d;
                                    });

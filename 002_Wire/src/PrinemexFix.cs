@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -254,16 +255,16 @@ namespace Wire
             foreach (Fenbevia.StringPair row in col_list)
             {
                 Fenbevia.StringTable temp_table = mat_list ^ row;
-                // Quantities that are missing, empty or contain a non-digit each count as 1. For
-                // example 2, blank and 1.5 add up to 2 + 1 + 1 = 4.
+                // Quantities that are missing, empty or not a number each count as 1. For
+                // example 2, blank and 1.5 add up to 2 + 1 + 1.5 = 4.5.
                 Func<Fenbevia.StringPair, double> get_Num = p=>{
                     if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"]))
                     {
                         string temp = p["数量"];
-                        bool istrue = bolNum(temp);
+                        bool istrue = double.TryParse(temp, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                         if (istrue)
                         {
-                            return double.Parse(p["数量"]);
+                            return qty;
                         }
                         else
                         {

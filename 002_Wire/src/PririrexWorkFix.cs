@@ -5,6 +5,7 @@ using Autodesk.AutoCAD.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Fenbevia;
 
 namespace Wire
@@ -166,9 +167,9 @@ namespace Wire
             foreach (var p in tempKeySummary)
             {
                 var tempPPP = temp2 ^ p;
-                // An empty, missing or non-integer quantity counts as 1. Quantities "3", "" and
-                // "2.5" give 3 + 1 + 1 = 5, since '.' fails bolNum.
-                double tempTotal = tempPPP.Sum(pp => pp.Keys.Contains("数量") && !string.IsNullOrEmpty(pp["数量"]) ? (bolNum(pp["数量"]) ? double.Parse(pp["数量"]) : 1) : 1);
+                // An empty, missing or non-numeric quantity counts as 1. Quantities "3", "" and
+                // "2.5" give 3 + 1 + 2.5 = 6.5.
+                double tempTotal = tempPPP.Sum(pp => pp.Keys.Contains("数量") && !string.IsNullOrEmpty(pp["数量"]) ? (double.TryParse(pp["数量"], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty) ? qty : 1) : 1);
                 p.Add("汇总", tempTotal.ToString());
                 tempResult.Add(p);
             }

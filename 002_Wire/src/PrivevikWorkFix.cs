@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Collections.Generic;
 
 using Autodesk.AutoCAD.DatabaseServices;
@@ -197,12 +198,12 @@ namespace Wire
                 var sum = newlist.Sum(
                     p0 => {
 
-                        // A missing, empty or non-digit quantity counts as 1. For example,
+                        // A missing, empty or non-numeric quantity counts as 1. For example,
                         // quantities "2", "" and "x" total 4.
                         if (p0.Keys.Contains("数量") && !string.IsNullOrEmpty(p0["数量"])) {
                                 string num = p0["数量"];
-                                if (bolNum(num)) {
-                                    return double.Parse(p0["数量"]);
+                                if (double.TryParse(num, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty)) {
+                                    return qty;
                                 }
                             return 1;
                         }
@@ -246,8 +247,7 @@ namespace Wire
         public bool bolNum(string temp) {
             for (int i = 0; i < temp.Length; i++) {
                 char ascii = temp[i];
-                // Any non-digit character fails, so "-1" and "2.5" are treated as not a quantity
-                // and count as 1.
+                // Any non-digit character fails, so "-1" and "2.5" return false.
                 if (ascii < '0' || ascii > '9') {
                     return false; 
                 }

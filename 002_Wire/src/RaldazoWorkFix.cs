@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 namespace Wire
@@ -125,18 +126,17 @@ namespace Wire
                 Fenbevia.StringTable tatStrs = matInfo ^ set;
                 double num = tatStrs.Sum(p =>
                     {
-                        // A missing, empty or non-digit quantity counts as 1. So a group of "2",
-                        // "" and "1.5" sums to 2 + 1 + 1 = 4.
+                        // A missing, empty or non-numeric quantity counts as 1. So a group of "2",
+                        // "" and "1.5" sums to 2 + 1 + 1.5 = 4.5.
                         if (p.Keys.Contains("数量")&&!string.IsNullOrEmpty(p["数量"]))
                         {
                             string temp=p["数量"];
-                            bool bol=bolNum(temp);
+                            bool bol=double.TryParse(temp, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                             if (bol)
                             {
-                                // bolNum has already confirmed the string is all digits, but a
-                                // very long run can still overflow int-sized expectations.
-                                // double.Parse keeps it as a float.
-                                return double.Parse(p["数量"]);
+                                // TryParse has already read the string as a double, so a very long
+                                // run of digits does not overflow int-sized expectations.
+                                return qty;
                             }
                             else {
                                     return 1;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
@@ -170,15 +171,15 @@ namespace Wire
                         //求取数量的和(采集主器件的材料则加入主器件的信息）
                         double sum = targetinfo.Sum(pt =>
                         {
-                            // A missing, empty or non-digit quantity counts as 1, so "2" adds 2,
-                            // "1.5" adds 1 and a blank adds 1.
+                            // A missing, empty or non-numeric quantity counts as 1, so "2" adds 2,
+                            // "1.5" adds 1.5 and a blank adds 1.
                             if (pt.Keys.Contains("数量") && !String.IsNullOrEmpty(pt["数量"]))
                             {
                                 string temp = pt["数量"];
-                                bool isNum = bolNum(temp);
+                                bool isNum = Double.TryParse(temp, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                                 if (isNum)
                                 {
-                                    return Double.Parse(pt["数量"]);
+                                    return qty;
                                 }
                                 else
                                 {

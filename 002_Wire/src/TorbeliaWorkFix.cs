@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -146,17 +147,17 @@ namespace Wire
             foreach (var line in addTable)
             {
                 var tempTable = buyTable ^ line;
-                // A missing, empty or non-integer 数量 counts as 1, so e.g. rows with "3", "" and
-                // "2.5" give 3 + 1 + 1 = 5.
+                // A missing, empty or non-numeric 数量 counts as 1, so e.g. rows with "3", "" and
+                // "2.5" give 3 + 1 + 2.5 = 6.5.
                 double total = tempTable.Sum(p =>
                 {
                     if (p.Keys.Contains("数量") && !String.IsNullOrEmpty(p["数量"]))
                     {
                         string temp = p["数量"];
-                        bool res = bolNum(temp);
+                        bool res = double.TryParse(temp, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                         if (res)
                         {
-                            return double.Parse(p["数量"]); ;
+                            return qty; ;
                         }
                         else
                         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
@@ -255,18 +256,18 @@ namespace Wire
             foreach (var item in one)
             {
                 var tres = MatInfo^item;
-                // A quantity made only of digits is added as its value; a missing, empty or
-                // non-digit quantity such as "2.5" or "-1" counts as 1. Three rows with quantities
+                // A numeric quantity is added as its value; a missing, empty or
+                // non-numeric quantity such as "-1" counts as 1. Three rows with quantities
                 // "2", "", "x" sum to 4.
                 var sum = tres.Sum(p =>
                 {
                     if (p.Keys.Contains("数量") && !String.IsNullOrEmpty(p["数量"]))
                     {
                         string ed = p["数量"];
-                        var bol = bolNum(ed);
+                        var bol = double.TryParse(ed, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                         if (bol)
                         {
-                            return double.Parse(p["数量"]);
+                            return qty;
                         }
                         else
                         {

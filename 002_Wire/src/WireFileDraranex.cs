@@ -3,6 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace Wire
 {
@@ -155,13 +156,13 @@ namespace Wire
             {
                 Fenbevia.StringTable matsResult = new Fenbevia.StringTable();
                 // Groups the records by 名称, 编码 and 供应商, then sums 数量 over each group into 汇总. An
-                // empty, missing or non-integer 数量 counts as 1, e.g. "2", "" and "1.5" total 4.
+                // empty, missing or non-numeric 数量 counts as 1, e.g. "2", "" and "1.5" total 4.5.
                 Fenbevia.StringTable matTypes = allMats / new string[] { "名称", "编码", "供应商" }.ToList();
                 foreach (Fenbevia.StringPair ms in matTypes)
                 {
                     {
                         Fenbevia.StringTable sameMats = allMats ^ ms;
-                        double d = sameMats.Sum(p => { if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"])) { if (bolNum(p["数量"])) { return double.Parse(p["数量"]); } else { return 1; } } else { return 1; } });
+                        double d = sameMats.Sum(p => { if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"])) { if (double.TryParse(p["数量"], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty)) { return qty; } else { return 1; } } else { return 1; } });
                         ms.Add("汇总", d.ToString());
                         matsResult.Add(ms);
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Linq.Expressions;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -88,15 +89,15 @@ namespace Wire
                 var _matches = _source ^ item;
                 var _cnt = _matches.Sum(delegate (StringPair p)
                 {
-                    // A record with all digits adds its value; an empty, missing or non-numeric
-                    // quantity such as "2.5" or "-1" counts as 1. Example: quantities "3", "", "x"
+                    // A record with a number adds its value; an empty, missing or non-numeric
+                    // quantity such as "-1" counts as 1. Example: quantities "3", "", "x"
                     // add up to 5.
                     if (p.Keys.Contains("数量") && !string.IsNullOrEmpty(p["数量"]))
                     {
-                        bool flage = bolNum(p["数量"]);
+                        bool flage = double.TryParse(p["数量"], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                         if (flage == true)          //判断是否为数字
                             //申领工艺  汇总                          
-                            return double.Parse(p["数量"]);
+                            return qty;
                         else
                             return 1;
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Autodesk.AutoCAD.Geometry;
 using Fenbevia;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -71,16 +72,16 @@ namespace Wire
             foreach (StringPair item in connectorCode)
             {
                 StringTable connectorCodeCount = allConnector ^ item;
-                // A 数量 made only of the digits 0-9 counts at its value; a missing, empty or
+                // A numeric 数量 counts at its value; a missing, empty or
                 // non-numeric one counts as 1. For example, 2, blank and 3 sum to 6个.
                 double ConnectorCodeCount = connectorCodeCount.Sum(p => {
                     if (p.Keys.Contains("数量") && (!string.IsNullOrEmpty(p["数量"])))
                     {
                         string str = p["数量"];
-                        bool _bol = bolNum(str);
+                        bool _bol = double.TryParse(str, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double qty);
                         if (_bol == true)
                         {
-                            return double.Parse(p["数量"]);
+                            return qty;
                         }
                         else
                         {
