@@ -50,11 +50,12 @@ namespace Wire
 		/// </summary>
 		public  override void Draw()
 		{
-			// A failed precheck only prints its message; drawing still goes ahead.
+			// A failed precheck prints its message and drawing stops.
 			string precheckInfo = _precheck();
 			if (precheckInfo != "")
 			{
 				ed.WriteMessage("\n"+precheckInfo);
+				return;
 			}
             // The merge must run before grouping so every card can show the 构成号 column.
             this._merge_wire_construct();

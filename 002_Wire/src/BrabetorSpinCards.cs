@@ -36,10 +36,11 @@ namespace Wire
         public override void Draw()
         {
             string msg = this._precheck();
-            // A precheck message is only printed; drawing goes on.
+            // A precheck message is printed and drawing stops.
             if (msg != "")
             {
                 ed.WriteMessage("\n" + msg);
+                return;
             }
 
             // Construct numbers must be merged before grouping so each spin card can match its

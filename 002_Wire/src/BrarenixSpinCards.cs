@@ -67,8 +67,9 @@ namespace Wire
             String res = _precheck();
             if (res != "")
             {
-                // A precheck message is only reported; drawing continues.
+                // A precheck message is reported and drawing stops.
                 ed.WriteMessage("\n" + res);
+                return;
             }
 
             _merge_wire_construct();

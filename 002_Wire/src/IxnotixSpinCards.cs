@@ -17,7 +17,7 @@ namespace Wire
         public WireColor colorDict { get; set; }
 
         /// <summary>
-        /// Any non-empty result is reported by Draw as a message; drawing continues anyway.
+        /// Any non-empty result is reported by Draw as a message, and drawing stops.
         /// </summary>
         protected override string _precheck()
         {
@@ -36,6 +36,7 @@ namespace Wire
             if (needlePrecheck != "")
             {
                 ed.WriteMessage("\n" + needlePrecheck);
+                return;
             }
 
             SpinSheathWire spinsh = new SpinSheathWire();

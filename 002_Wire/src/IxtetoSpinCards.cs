@@ -44,8 +44,9 @@ namespace Wire
             string checkStr = _precheck();
             if (checkStr != "")
             {
-                // A failed precheck is only reported; drawing still continues.
+                // A failed precheck is reported and drawing stops.
                 ed.WriteMessage("\n" + checkStr);
+                return;
             }
             #region 得到每个绞线的电线的序号
             _merge_wire_construct();

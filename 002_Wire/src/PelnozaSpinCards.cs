@@ -23,7 +23,7 @@ namespace Wire
         {
             //1.0 基本检测
             string ret = base._precheck();
-            // Precheck errors are returned to Draw, which only reports them and continues drawing.
+            // Precheck errors are returned to Draw, which reports them and stops drawing.
             if (ret != "")
             {
                 return ret;
@@ -61,6 +61,7 @@ namespace Wire
             if (ret != "")
             {
                 this.ed.WriteMessage("\n" + ret);
+                return;
             }
             //2.0 重构wirecontent中电线规格信息
             this._merge_wire_construct();

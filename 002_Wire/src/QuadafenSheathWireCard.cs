@@ -469,8 +469,9 @@ namespace Wire
             var err = _precheck();
             if (err != "")
             {
-                // A precheck error is only reported; drawing still goes ahead.
+                // A precheck error is reported and drawing stops.
                 ed.WriteMessage("\n" + err);
+                return;
             }
 
             var sheathWireGrouper = new SpinSheathWire();

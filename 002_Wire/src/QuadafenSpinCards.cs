@@ -34,11 +34,12 @@ namespace Wire
         }
         public override void Draw()
         {
-            // Check problems are only reported; drawing goes ahead regardless.
+            // Check problems are reported and drawing stops.
             var check_errs = this._precheck();
             if (check_errs != "")
             {
                 ed.WriteMessage("\n"+check_errs);
+                return;
             }
             //按绞线间隔将wireContent细分
             var spin_group = new SpinSheathWire();

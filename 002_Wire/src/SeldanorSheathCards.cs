@@ -53,10 +53,11 @@ namespace Wire
         public override void Draw()
         {
             string mseg = this._precheck();
-            // The message is only printed; drawing continues even with an empty wiring table.
+            // The message is printed and drawing stops, e.g. on an empty wiring table.
             if (mseg != "")
             {
                 this.ed.WriteMessage("\n" + mseg);
+                return;
             }
 
             // Must run before grouping so the cards read 构成号 from the wiring rows.

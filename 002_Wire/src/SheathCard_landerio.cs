@@ -212,10 +212,11 @@ namespace Wire
         public override void Draw()
         {
             String verif = _precheck();
-            // Precheck failures are only reported; drawing continues.
+            // Precheck failures are reported and drawing stops.
             if (verif != "")
             {
                 ed.WriteMessage("\n" + verif);
+                return;
             }
 
             // 合并线号构成信息

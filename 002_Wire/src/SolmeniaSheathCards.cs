@@ -54,7 +54,7 @@ namespace Wire
         {
             string prechechetResult = _precheck();
             if (prechechetResult != "")
-            { ed.WriteMessage("\n" + prechechetResult); }
+            { ed.WriteMessage("\n" + prechechetResult); return; }
 
             //1.对于接线表添加构成号部分
             _merge_wire_construct();

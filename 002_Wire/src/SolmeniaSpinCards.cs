@@ -58,10 +58,10 @@ namespace Wire
 
         public override void Draw()
         {
-            // Precheck problems are only reported; drawing continues anyway.
+            // Precheck problems are reported and drawing stops.
             string prechechetResult = _precheck();
             if (prechechetResult != "")
-            { ed.WriteMessage("\n" + prechechetResult); }
+            { ed.WriteMessage("\n" + prechechetResult); return; }
 
             //1.对于接线表添加构成号部分
             _merge_wire_construct();

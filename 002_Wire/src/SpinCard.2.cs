@@ -199,8 +199,9 @@ namespace Wire
             string re1 = _precheck();
             if (re1 != "")
             {
-                // A failed precheck is only reported; drawing still continues.
+                // A failed precheck is reported and drawing stops.
                 ed.WriteMessage("\n" + re1);
+                return;
             }
 
             _merge_wire_construct();

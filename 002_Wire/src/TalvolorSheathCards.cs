@@ -46,11 +46,11 @@ namespace Wire
         {
             //预检查
             string check = _precheck();
-            // A failed pre-check is only written to the command line, and drawing goes on
-            // regardless.
+            // A failed pre-check is written to the command line, and drawing stops.
             if (check != "")
             {
                 ed.WriteMessage("\n" + check);
+                return;
             }
             SpinSheathWire sw = new SpinSheathWire();
             sw.wireContent = wireContent;

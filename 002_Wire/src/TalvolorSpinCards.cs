@@ -37,10 +37,11 @@ namespace Wire
         public override void Draw()
         {
             string check = _precheck();
-            // A failed precheck is only reported; drawing still goes ahead.
+            // A failed precheck is reported and drawing stops.
             if (check != "")
             {
                 ed.WriteMessage("\n" + check);
+                return;
             }
             SpinSheathWire ssw = new SpinSheathWire();
             ssw.wireContent = wireContent;

@@ -50,10 +50,11 @@ namespace Wire
         public override void Draw()
         {
             string pr = _precheck();
-            // A precheck message is only reported; drawing still continues.
+            // A precheck message is reported and drawing stops.
             if (pr != "")
             {
                 ed.WriteMessage("\n" + pr);
+                return;
             }
             _merge_wire_construct();
             
@@ -276,6 +277,7 @@ namespace Wire
             if (pr != "")
             {
                 ed.WriteMessage("\n" + pr);
+                return;
             }
             _merge_wire_construct();
             

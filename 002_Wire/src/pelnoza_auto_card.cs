@@ -165,10 +165,11 @@ namespace Wire
         public override void Draw()
         {
             string message = this._precheck();
-            // Precheck problems are only written to the command line; drawing still goes ahead.
+            // Precheck problems are written to the command line and drawing stops.
             if (message != "")
             {
                 this.ed.WriteMessage("\n" + message);
+                return;
             }
             _merge_wire_construct();
             var spins = new SpinSheathWire() { wireContent = this.wireContent, prefix = new List<string>(){"ht", "HT"} };

@@ -53,10 +53,13 @@ namespace Wire
 
         public override void Draw()
         {
-            // A failed precheck only prints a message. Drawing still goes on.
+            // A failed precheck prints a message and drawing stops.
             string tipInfo = this._precheck();
             if (tipInfo != "")
+            {
                 ed.WriteMessage("\n" + tipInfo);
+                return;
+            }
 
             // The merge has to come before grouping, because the groups and the cards built from
             // them read the merged rows.

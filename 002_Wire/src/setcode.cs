@@ -50,7 +50,10 @@ namespace Wire
         {
             var result = _precheck();
             if (result != "")
+            {
                 ed.WriteMessage("\n" + result);
+                return;
+            }
             // This must run before the grouping, so that 构成号 is on the rows when the cards read
             // wireInfo.
             _merge_wire_construct();

@@ -132,7 +132,10 @@ namespace Wire
             // 检测能否构造
             var preStr = _precheck();
             if (preStr != "")
+            {
                 ed.WriteMessage("\n" + preStr);
+                return;
+            }
             // 合并构成号
             _merge_wire_construct();
             // 将绞线打包依次绘制
