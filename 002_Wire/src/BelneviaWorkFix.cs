@@ -305,7 +305,7 @@ namespace Wire
             {
                 //多个插入图框
                 //插入外框
-                for (int t = 0; t < wtt.Count; t++)
+                for (int t = 0; t < Math.Max(wtt.Count, mtt.Count); t++)
                 {
                     // Each frame goes 330 units higher than the one before. Only the first frame's
                     // point is kept for placing connectors.
@@ -318,7 +318,7 @@ namespace Wire
                     ps.Add("插入点Y", "0.0");
                     StringTable wireT = new StringTable();
                     int wigai = 0;
-                    foreach (StringPair sp in wtt[t])
+                    foreach (StringPair sp in (t < wtt.Count ? wtt[t] : new StringTable()))
                     {
                         wigai++;
                         StringPair wirestruct = new StringPair();

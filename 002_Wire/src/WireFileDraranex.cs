@@ -215,11 +215,11 @@ namespace Wire
 
             {
                 Dictionary<int, Point3d> points = new Dictionary<int, Point3d>();
-                // Wire pages drive the page count. Parts pages past the last wire page are not
-                // drawn, and each sheet is placed 220 units above the previous one.
+                // The larger of the wire and parts page counts drives the page count, and each
+                // sheet is placed 220 units above the previous one.
                 if (div34y.Count > 0)
                 {
-                    for (int j = 0; j < div34y.Count; j++)
+                    for (int j = 0; j < Math.Max(div34y.Count, div34k.Count); j++)
                     {
                         points.Add(j, startPoint);
 
@@ -227,7 +227,7 @@ namespace Wire
                         tileContent1.Add("块名", "三贤分装图"); tileContent1.Add("插入点X", "0.0"); tileContent1.Add("插入点Y", "0.0");
                         Fenbevia.StringTable stPairs = new Fenbevia.StringTable();
                         int k = 0;
-                        foreach (Fenbevia.StringPair w1 in div34y[j])
+                        foreach (Fenbevia.StringPair w1 in (j < div34y.Count ? div34y[j] : new Fenbevia.StringTable()))
                         {
                             k++;
                             Fenbevia.StringPair wp = new Fenbevia.StringPair();
