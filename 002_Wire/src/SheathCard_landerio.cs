@@ -332,8 +332,8 @@ namespace Wire
                 }
                 // 如果当前图框不足以打包当前剩余实体就分多个图框
                 Items.Add(pack);
-                // Each extra frame is placed 100 units below the previous one.
-                dp -= new Vector3d(0, 100, 0);
+                // Each extra frame is placed 300 units below the previous one.
+                dp -= new Vector3d(0, 300, 0);
             }
             // 更新纸张位置信息
             for (int i = 0; i < Items.Count; i++)
