@@ -95,8 +95,12 @@ namespace Wire
                 {
                     card.Draw();
                 }
-                catch { }
-                // A card whose Draw threw is still added to cards.
+                catch (System.Exception ex)
+                {
+                    ed.WriteMessage("\n" + ex.Message);
+                    continue;
+                }
+                // A card whose Draw threw is reported and left out of cards.
                 cards.Add(card);
             }
         }
