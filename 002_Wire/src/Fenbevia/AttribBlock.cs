@@ -939,39 +939,41 @@ namespace Fenbevia
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Editor thisEditor = cadDoc.Editor;
 
-            Transaction trans = cadDoc.Database.TransactionManager.StartTransaction();
-            BlockReference bqf =(BlockReference) trans.GetObject(id, OpenMode.ForRead);
-            Point3d pnt = bqf.Position;
-            //获取块参照的插入点
-            Dictionary<string, string> dictAttRef = new Dictionary<string, string>();
-
-            // The coordinates use the current culture's number format, and
-            // _extract_coord_from_info parses them back in the same way.
-            dictAttRef.Add("插入点X", pnt.X.ToString());
-            dictAttRef.Add("插入点Y", pnt.Y.ToString());
-
-            //拾取的块名
-            ObjectId blkdefid = bqf.BlockTableRecord;
-            Autodesk.AutoCAD.DatabaseServices.BlockTableRecord blkdef = trans.GetObject(blkdefid, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
-            string blkName = blkdef.Name;
-            dictAttRef.Add("块名", blkName);
-
-            //提取属性
-            foreach (ObjectId idInBlk in bqf.AttributeCollection)
+            using (Transaction trans = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                AttributeReference attREf = (AttributeReference)trans.GetObject(idInBlk, OpenMode.ForRead);
+                BlockReference bqf =(BlockReference) trans.GetObject(id, OpenMode.ForRead);
+                Point3d pnt = bqf.Position;
+                //获取块参照的插入点
+                Dictionary<string, string> dictAttRef = new Dictionary<string, string>();
 
-                if (dictAttRef.Keys.Contains(attREf.Tag) == false)
+                // The coordinates use the current culture's number format, and
+                // _extract_coord_from_info parses them back in the same way.
+                dictAttRef.Add("插入点X", pnt.X.ToString());
+                dictAttRef.Add("插入点Y", pnt.Y.ToString());
+
+                //拾取的块名
+                ObjectId blkdefid = bqf.BlockTableRecord;
+                Autodesk.AutoCAD.DatabaseServices.BlockTableRecord blkdef = trans.GetObject(blkdefid, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                string blkName = blkdef.Name;
+                dictAttRef.Add("块名", blkName);
+
+                //提取属性
+                foreach (ObjectId idInBlk in bqf.AttributeCollection)
                 {
-                    dictAttRef.Add(attREf.Tag, attREf.TextString);
+                    AttributeReference attREf = (AttributeReference)trans.GetObject(idInBlk, OpenMode.ForRead);
+
+                    if (dictAttRef.Keys.Contains(attREf.Tag) == false)
+                    {
+                        dictAttRef.Add(attREf.Tag, attREf.TextString);
+                    }
+                    else
+                    {
+                        thisEditor.WriteMessage(attREf.Tag);
+                    }
                 }
-                else
-                {
-                    thisEditor.WriteMessage(attREf.Tag);
-                }
+                trans.Commit();
+                return dictAttRef;
             }
-            trans.Commit();
-            return dictAttRef;
         }
         /// <summary>
         /// Same output as the id overload, for an entity already in hand. The entity must be a
@@ -982,37 +984,39 @@ namespace Fenbevia
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Editor thisEditor = cadDoc.Editor;
 
-            Transaction trans = cadDoc.Database.TransactionManager.StartTransaction();
-            BlockReference bqf = ent as BlockReference;
-            Point3d pnt = bqf.Position;
-            //获取块参照的插入点
-            Dictionary<string, string> dictAttRef = new Dictionary<string, string>();
-
-            dictAttRef.Add("插入点X", pnt.X.ToString());
-            dictAttRef.Add("插入点Y", pnt.Y.ToString());
-
-            //拾取的块名
-            ObjectId blkdefid = bqf.BlockTableRecord;
-            Autodesk.AutoCAD.DatabaseServices.BlockTableRecord blkdef = trans.GetObject(blkdefid, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
-            string blkName = blkdef.Name;
-            dictAttRef.Add("块名", blkName);
-
-            //提取属性
-            foreach (ObjectId idInBlk in bqf.AttributeCollection)
+            using (Transaction trans = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                AttributeReference attREf = (AttributeReference)trans.GetObject(idInBlk, OpenMode.ForRead);
+                BlockReference bqf = ent as BlockReference;
+                Point3d pnt = bqf.Position;
+                //获取块参照的插入点
+                Dictionary<string, string> dictAttRef = new Dictionary<string, string>();
 
-                if (dictAttRef.Keys.Contains(attREf.Tag) == false)
+                dictAttRef.Add("插入点X", pnt.X.ToString());
+                dictAttRef.Add("插入点Y", pnt.Y.ToString());
+
+                //拾取的块名
+                ObjectId blkdefid = bqf.BlockTableRecord;
+                Autodesk.AutoCAD.DatabaseServices.BlockTableRecord blkdef = trans.GetObject(blkdefid, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                string blkName = blkdef.Name;
+                dictAttRef.Add("块名", blkName);
+
+                //提取属性
+                foreach (ObjectId idInBlk in bqf.AttributeCollection)
                 {
-                    dictAttRef.Add(attREf.Tag, attREf.TextString);
+                    AttributeReference attREf = (AttributeReference)trans.GetObject(idInBlk, OpenMode.ForRead);
+
+                    if (dictAttRef.Keys.Contains(attREf.Tag) == false)
+                    {
+                        dictAttRef.Add(attREf.Tag, attREf.TextString);
+                    }
+                    else
+                    {
+                        thisEditor.WriteMessage(attREf.Tag);
+                    }
                 }
-                else
-                {
-                    thisEditor.WriteMessage(attREf.Tag);
-                }
+                trans.Commit();
+                return dictAttRef;
             }
-            trans.Commit();
-            return dictAttRef;
         }
         /// <summary>
         /// Reads the "wire-color" xdata. The second value must be a string of the form
@@ -1526,39 +1530,41 @@ namespace Fenbevia
         public static void AppendAttribToBlock(BlockReference blkref, Dictionary<string, string> attPair)
         {
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Transaction myT = cadDoc.Database.TransactionManager.StartTransaction();
-
-            //打开块参照对应的块定义
-            BlockTableRecord btr = (BlockTableRecord)myT.GetObject(blkref.BlockTableRecord, OpenMode.ForRead);
-
-            //是否具有属性定义
-            if (btr.HasAttributeDefinitions)
+            using (Transaction myT = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId subId in btr)
-                {
-                    DBObject subObj = myT.GetObject(subId, OpenMode.ForRead);
-                    if (subObj is AttributeDefinition)
-                    {
-                        AttributeDefinition attDef = (AttributeDefinition)subObj;
 
-                        AttributeReference att = new AttributeReference();
-                        att.SetAttributeFromBlock(attDef, blkref.BlockTransform);
+                //打开块参照对应的块定义
+                BlockTableRecord btr = (BlockTableRecord)myT.GetObject(blkref.BlockTableRecord, OpenMode.ForRead);
+
+                //是否具有属性定义
+                if (btr.HasAttributeDefinitions)
+                {
+                    foreach (ObjectId subId in btr)
+                    {
+                        DBObject subObj = myT.GetObject(subId, OpenMode.ForRead);
+                        if (subObj is AttributeDefinition)
+                        {
+                            AttributeDefinition attDef = (AttributeDefinition)subObj;
+
+                            AttributeReference att = new AttributeReference();
+                            att.SetAttributeFromBlock(attDef, blkref.BlockTransform);
                         
-                        //在这里统一新信息
-                        if (attPair.Keys.Contains(att.Tag))
-                        {
-                            att.TextString = attPair[att.Tag];
+                            //在这里统一新信息
+                            if (attPair.Keys.Contains(att.Tag))
+                            {
+                                att.TextString = attPair[att.Tag];
+                            }
+                            else
+                            {
+                                att.TextString = attDef.TextString;
+                            }
+                            blkref.AttributeCollection.AppendAttribute(att);
+                            myT.AddNewlyCreatedDBObject(att, true);
                         }
-                        else
-                        {
-                            att.TextString = attDef.TextString;
-                        }
-                        blkref.AttributeCollection.AppendAttribute(att);
-                        myT.AddNewlyCreatedDBObject(att, true);
                     }
                 }
+                myT.Commit();
             }
-            myT.Commit();
         }
         /// <summary>
         /// Same as the BlockReference overload, for a reference given by id. The reference is
@@ -1567,39 +1573,41 @@ namespace Fenbevia
         public static void AppendAttribToBlock(ObjectId blkid, Dictionary<string, string> attPair)
         {
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Transaction myT = cadDoc.Database.TransactionManager.StartTransaction();
-
-            BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
-            //打开块参照对应的块定义
-            BlockTableRecord btr = (BlockTableRecord)myT.GetObject(blkref.BlockTableRecord, OpenMode.ForRead);
-
-            //是否具有属性定义
-            if (btr.HasAttributeDefinitions)
+            using (Transaction myT = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId subId in btr)
-                {
-                    DBObject subObj = myT.GetObject(subId, OpenMode.ForRead);
-                    if (subObj is AttributeDefinition)
-                    {
-                        AttributeDefinition attDef = (AttributeDefinition)subObj;
 
-                        AttributeReference att = new AttributeReference();
-                        att.SetAttributeFromBlock(attDef, blkref.BlockTransform);
+                BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
+                //打开块参照对应的块定义
+                BlockTableRecord btr = (BlockTableRecord)myT.GetObject(blkref.BlockTableRecord, OpenMode.ForRead);
+
+                //是否具有属性定义
+                if (btr.HasAttributeDefinitions)
+                {
+                    foreach (ObjectId subId in btr)
+                    {
+                        DBObject subObj = myT.GetObject(subId, OpenMode.ForRead);
+                        if (subObj is AttributeDefinition)
+                        {
+                            AttributeDefinition attDef = (AttributeDefinition)subObj;
+
+                            AttributeReference att = new AttributeReference();
+                            att.SetAttributeFromBlock(attDef, blkref.BlockTransform);
                         
-                        if (attPair.Keys.Contains(att.Tag))
-                        {
-                            att.TextString = attPair[att.Tag];
+                            if (attPair.Keys.Contains(att.Tag))
+                            {
+                                att.TextString = attPair[att.Tag];
+                            }
+                            else
+                            {
+                                att.TextString = attDef.TextString;
+                            }
+                            blkref.AttributeCollection.AppendAttribute(att);
+                            myT.AddNewlyCreatedDBObject(att, true);
                         }
-                        else
-                        {
-                            att.TextString = attDef.TextString;
-                        }
-                        blkref.AttributeCollection.AppendAttribute(att);
-                        myT.AddNewlyCreatedDBObject(att, true);
                     }
                 }
+                myT.Commit();
             }
-            myT.Commit();
         }
         /// <summary>
         /// Overwrites the text of existing attributes whose tag appears in attPair. Tags not
@@ -1608,18 +1616,20 @@ namespace Fenbevia
         public static void UpdateBlockAttrib(BlockReference blkref, Dictionary<string, string> attPair)
         {
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Transaction myT = cadDoc.Database.TransactionManager.StartTransaction();
-
-            /*遍历图块对象集合*/
-            foreach (ObjectId attribId in blkref.AttributeCollection)//blkref块参照
+            using (Transaction myT = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                AttributeReference acAtt = myT.GetObject(attribId, OpenMode.ForWrite) as AttributeReference;
-                if (attPair.Keys.Contains(acAtt.Tag))
+
+                /*遍历图块对象集合*/
+                foreach (ObjectId attribId in blkref.AttributeCollection)//blkref块参照
                 {
-                    acAtt.TextString = attPair[acAtt.Tag];
+                    AttributeReference acAtt = myT.GetObject(attribId, OpenMode.ForWrite) as AttributeReference;
+                    if (attPair.Keys.Contains(acAtt.Tag))
+                    {
+                        acAtt.TextString = attPair[acAtt.Tag];
+                    }
                 }
+                myT.Commit();
             }
-            myT.Commit();
         }
         /// <summary>
         /// Id variant of UpdateBlockAttrib; it opens the reference for write before changing its
@@ -1628,19 +1638,21 @@ namespace Fenbevia
         public static void UpdateBlockAttrib(ObjectId blkid, Dictionary<string, string> attPair)
         {
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Transaction myT = cadDoc.Database.TransactionManager.StartTransaction();
-
-            BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
-            /*遍历图块对象集合*/
-            foreach (ObjectId attribId in blkref.AttributeCollection)//blkref块参照
+            using (Transaction myT = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                AttributeReference acAtt = myT.GetObject(attribId, OpenMode.ForWrite) as AttributeReference;
-                if (attPair.Keys.Contains(acAtt.Tag))
+
+                BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
+                /*遍历图块对象集合*/
+                foreach (ObjectId attribId in blkref.AttributeCollection)//blkref块参照
                 {
-                    acAtt.TextString = attPair[acAtt.Tag];
+                    AttributeReference acAtt = myT.GetObject(attribId, OpenMode.ForWrite) as AttributeReference;
+                    if (attPair.Keys.Contains(acAtt.Tag))
+                    {
+                        acAtt.TextString = attPair[acAtt.Tag];
+                    }
                 }
+                myT.Commit();
             }
-            myT.Commit();
         }
         /// <summary>
         /// 隐藏一部分块参照的属性
@@ -1650,21 +1662,23 @@ namespace Fenbevia
         public static void HideAttribForBlock(ObjectId blkid, List<string> atts)
         {
             Document cadDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Transaction myT = cadDoc.Database.TransactionManager.StartTransaction();
-
-            BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
-            /*遍历图块对象集合*/
-            foreach (ObjectId attribId in blkref.AttributeCollection)//blkref块参照
+            using (Transaction myT = cadDoc.Database.TransactionManager.StartTransaction())
             {
-                AttributeReference acAtt = myT.GetObject(attribId, OpenMode.ForWrite) as AttributeReference;
-                if (atts.Contains(acAtt.Tag))
+
+                BlockReference blkref = (BlockReference)myT.GetObject(blkid, OpenMode.ForWrite);
+                /*遍历图块对象集合*/
+                foreach (ObjectId attribId in blkref.AttributeCollection)//blkref块参照
                 {
-                    // Only the visibility flag is changed; the text stays in the drawing and is
-                    // still read by ExtractBlockAttrib.
-                    acAtt.Visible = false;
+                    AttributeReference acAtt = myT.GetObject(attribId, OpenMode.ForWrite) as AttributeReference;
+                    if (atts.Contains(acAtt.Tag))
+                    {
+                        // Only the visibility flag is changed; the text stays in the drawing and is
+                        // still read by ExtractBlockAttrib.
+                        acAtt.Visible = false;
+                    }
                 }
+                myT.Commit();
             }
-            myT.Commit();
         }
     }
 }
