@@ -8,6 +8,7 @@ using System.Net;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
+using LispDataType = Autodesk.AutoCAD.Runtime.LispDataType;
 
 namespace Wire
 {
@@ -198,9 +199,9 @@ namespace Wire
                 while (i.MoveNext())
                 {
                     TypedValue j = i.Current;
-                    // 5005 is the LISP string type code. Only the first string argument is used,
+                    // Only the first string argument is used,
                     // and any later ones are ignored.
-                    if (j.TypeCode == (int)5005)
+                    if (j.TypeCode == (int)LispDataType.Text)
                     {
                         EWMstring = j.Value.ToString();
                         break;
@@ -217,16 +218,16 @@ namespace Wire
             Gma.QrCodeNet.Encoding.QrEncoder encoder = new Gma.QrCodeNet.Encoding.QrEncoder(Gma.QrCodeNet.Encoding.ErrorCorrectionLevel.M);
             Gma.QrCodeNet.Encoding.QrCode qr = encoder.Encode(EWMstring);
             // A QR matrix is square, so Width serves as both the row count and the column count.
-            // Each row becomes one LISP list (5016 … 5017) of 1/0 shorts. Note the indexing [w,
+            // Each row becomes one LISP list of 1/0 shorts. Note the indexing [w,
             // h]: w is the column inside row h.
             for (int h = 0; h < qr.Matrix.Width; h++)
             {
-                ret.Add(new TypedValue((int)5016));
+                ret.Add(new TypedValue((int)LispDataType.ListBegin));
                 for (int w = 0; w < qr.Matrix.Width; w++)
                 {
-                    ret.Add(new TypedValue((int)5003, (qr.Matrix[w, h] ? 1 : 0)));
+                    ret.Add(new TypedValue((int)LispDataType.Int16, (qr.Matrix[w, h] ? 1 : 0)));
                 }
-                ret.Add(new TypedValue((int)5017));
+                ret.Add(new TypedValue((int)LispDataType.ListEnd));
             }
             return ret;
         }
@@ -250,9 +251,9 @@ namespace Wire
                 while (i.MoveNext())
                 {
                     TypedValue j = i.Current;
-                    // 5001 is the LISP real type. If no real is passed, the value stays 0, and
-                    // FromOADate(0) is the OLE Automation epoch.
-                    if (j.TypeCode == (int)5001)
+                    // If no real is passed, the value stays 0, out of range, and an empty list is
+                    // returned.
+                    if (j.TypeCode == (int)LispDataType.Double)
                     {
                         rrr = Convert.ToDouble(j.Value);    //儒略日转换值
                         break;
@@ -268,7 +269,7 @@ namespace Wire
                 dt = DateTime.FromOADate(rrr - 2415018.5);//还原儒略日值
                 // ToLocalTime treats the unspecified-kind value as UTC and shifts it by the
                 // machine's offset.
-                ret.Add(new TypedValue((int)5005, dt.ToLocalTime().ToString()));
+                ret.Add(new TypedValue((int)LispDataType.Text, dt.ToLocalTime().ToString()));
             }
             catch (Exception e)
             {
@@ -296,7 +297,7 @@ namespace Wire
                 while (i.MoveNext())
                 {
                     TypedValue j = i.Current;
-                    if (j.TypeCode == (int)5005)
+                    if (j.TypeCode == (int)LispDataType.Text)
                     {
                         EWMstring = j.Value.ToString();
                         break;
@@ -313,7 +314,7 @@ namespace Wire
                 string tValue = c128.Encoded_Value;
                 // On any encoding failure the returned list is empty and not an error, so callers
                 // must check for nil.
-                ret.Add(new TypedValue((int)5005, tValue));
+                ret.Add(new TypedValue((int)LispDataType.Text, tValue));
             }
             catch (Exception e)
             {
@@ -348,12 +349,12 @@ namespace Wire
                 {
                     TypedValue[] tvs = resbuf.AsArray();
                     // Exactly six arguments, in this order: table, field, type, value, code, url.
-                    // Every one of them must be a string (5005).
+                    // Every one of them must be a string.
                     if (tvs.Length != 6)
                     {
                         throw new System.SystemException("修改数据库数据的参数必须为表名，字段名，字段类型，数据，过滤条件,服务器url！");
                     }
-                    if (tvs[0].TypeCode == (int)5005)
+                    if (tvs[0].TypeCode == (int)LispDataType.Text)
                     {
                         tableName = tvs[0].Value.ToString();
                     }
@@ -362,7 +363,7 @@ namespace Wire
                         throw new System.SystemException("表名参数不能为空！");
                     }
 
-                    if (tvs[1].TypeCode == (int)5005)
+                    if (tvs[1].TypeCode == (int)LispDataType.Text)
                     {
                         fieldName = tvs[1].Value.ToString();
                     }
@@ -371,7 +372,7 @@ namespace Wire
                         throw new System.SystemException("字段名参数不能为空！");
                     }
 
-                    if (tvs[2].TypeCode == (int)5005)
+                    if (tvs[2].TypeCode == (int)LispDataType.Text)
                     {
                         dataValueType = tvs[2].Value.ToString();
                     }
@@ -380,7 +381,7 @@ namespace Wire
                         throw new System.SystemException("字段类型参数不能为空！");
                     }
 
-                    if (tvs[3].TypeCode == (int)5005)
+                    if (tvs[3].TypeCode == (int)LispDataType.Text)
                     {
                         dataValue = tvs[3].Value.ToString();
                     }
@@ -390,7 +391,7 @@ namespace Wire
                     }
 
 
-                    if (tvs[4].TypeCode == (int)5005)
+                    if (tvs[4].TypeCode == (int)LispDataType.Text)
                     {
                         bm = tvs[4].Value.ToString();
                     }
@@ -398,7 +399,7 @@ namespace Wire
                     {
                         throw new System.SystemException("过滤条件参数不能为空！");
                     }
-                    if (tvs[5].TypeCode == (int)5005)
+                    if (tvs[5].TypeCode == (int)LispDataType.Text)
                     {
                         url = tvs[5].Value.ToString();
                     }
@@ -459,7 +460,7 @@ namespace Wire
                 // server message from a local exception by its type.
                 responseFromServer = e.Message;
             }
-            ret.Add(new TypedValue((int)5005, responseFromServer));
+            ret.Add(new TypedValue((int)LispDataType.Text, responseFromServer));
             return ret;
         }
 
@@ -495,7 +496,7 @@ namespace Wire
                     {
                         throw new System.SystemException("参数必须为图片文件路径，授权码！");
                     }
-                    if (tvs[0].TypeCode == (int)5005)
+                    if (tvs[0].TypeCode == (int)LispDataType.Text)
                     {
                         imgFilePath = tvs[0].Value.ToString();
                         if (!System.IO.File.Exists(imgFilePath)) { throw new System.SystemException("指定路径文件不存在！"); }
@@ -505,7 +506,7 @@ namespace Wire
                         throw new System.SystemException("文件路径参数不能为空！");
                     }
 
-                    if (tvs[1].TypeCode == (int)5005)
+                    if (tvs[1].TypeCode == (int)LispDataType.Text)
                     {
                         AppCode = tvs[1].Value.ToString();
                     }
@@ -591,23 +592,23 @@ namespace Wire
 
                     }
                     // The result is a list of word entries. Each entry is a list of dotted pairs
-                    // ("key" . "value"), because 5018 is the LISP dot marker. Every value is a
+                    // ("key" . "value"). Every value is a
                     // string, including the numbers.
-                    ret.Add(new TypedValue((int)5016));
+                    ret.Add(new TypedValue((int)LispDataType.ListBegin));
                     foreach (Dictionary<string, string> item in words)
                     {
-                        ret.Add(new TypedValue((int)5016));
+                        ret.Add(new TypedValue((int)LispDataType.ListBegin));
                         foreach (KeyValuePair<string, string> kvp in item)
                         {
-                            ret.Add(new TypedValue((int)5016));
-                            ret.Add(new TypedValue((int)5005, kvp.Key));
-                            ret.Add(new TypedValue((int)5018));
-                            ret.Add(new TypedValue((int)5005, kvp.Value));
-                            ret.Add(new TypedValue((int)5017));
+                            ret.Add(new TypedValue((int)LispDataType.ListBegin));
+                            ret.Add(new TypedValue((int)LispDataType.Text, kvp.Key));
+                            ret.Add(new TypedValue((int)LispDataType.DottedPair));
+                            ret.Add(new TypedValue((int)LispDataType.Text, kvp.Value));
+                            ret.Add(new TypedValue((int)LispDataType.ListEnd));
                         }
-                        ret.Add(new TypedValue((int)5017));
+                        ret.Add(new TypedValue((int)LispDataType.ListEnd));
                     }
-                    ret.Add(new TypedValue((int)5017));
+                    ret.Add(new TypedValue((int)LispDataType.ListEnd));
                 }
             }
             catch (Exception e)
@@ -615,7 +616,7 @@ namespace Wire
 
                 responseFromServer = e.Message;
                 ret = new ResultBuffer();
-                ret.Add(new TypedValue((int)5005, responseFromServer));
+                ret.Add(new TypedValue((int)LispDataType.Text, responseFromServer));
             }
             // Any failure returns the message as text.
             return ret;
@@ -645,7 +646,7 @@ namespace Wire
                     {
                         throw new System.SystemException("获取剪贴板参数必须为ip地址，端口号，本地缓存文件夹路径！");
                     }
-                    if (tvs[0].TypeCode == (int)5005)
+                    if (tvs[0].TypeCode == (int)LispDataType.Text)
                     {
                         ipaddress = tvs[0].Value.ToString();
                     }
@@ -654,20 +655,20 @@ namespace Wire
                         throw new System.SystemException("[获取剪切板数据]服务器IP地址不对！");
                     }
 
-                    // LISP integers arrive as 5003 (16-bit short) or 5010 (32-bit long), depending
+                    // LISP integers arrive as Int16 or Int32, depending
                     // on their size. Each type is unboxed to its own exact CLR type, because
                     // unboxing to any other type throws.
-                    if ((tvs[1].TypeCode == (int)5003) || ((tvs[1].TypeCode == (int)5010)))
+                    if ((tvs[1].TypeCode == (int)LispDataType.Int16) || ((tvs[1].TypeCode == (int)LispDataType.Int32)))
                     {
-                        if (tvs[1].TypeCode == (int)5003) { port = (System.Int16)tvs[1].Value; }
-                        if (tvs[1].TypeCode == (int)5010) { port = (System.Int32)tvs[1].Value; }
+                        if (tvs[1].TypeCode == (int)LispDataType.Int16) { port = (System.Int16)tvs[1].Value; }
+                        if (tvs[1].TypeCode == (int)LispDataType.Int32) { port = (System.Int32)tvs[1].Value; }
                     }
                     else
                     {
                         throw new System.SystemException("[获取剪切板数据]服务器端口错误！");
                     }
 
-                    if (tvs[2].TypeCode == (int)5005)
+                    if (tvs[2].TypeCode == (int)LispDataType.Text)
                     {
                         cacheFolder = tvs[2].Value.ToString();
                         if(!System.IO.Directory.Exists(cacheFolder))
@@ -692,8 +693,8 @@ namespace Wire
             }
             // LISP always receives two strings: a status or error message, then the cache path.
             // The path is empty when the fetch failed.
-            ret.Add(new TypedValue((int)5005, responseFromServer));
-            ret.Add(new TypedValue((int)5005, outputfile));
+            ret.Add(new TypedValue((int)LispDataType.Text, responseFromServer));
+            ret.Add(new TypedValue((int)LispDataType.Text, outputfile));
             return ret;
         }
 
@@ -780,22 +781,22 @@ namespace Wire
                 while (i.MoveNext())
                 {
                     TypedValue j = i.Current;
-                    if (j.TypeCode == (int)5005)
+                    if (j.TypeCode == (int)LispDataType.Text)
                     {
                         filename = j.Value.ToString();
                         continue;
                     }
-                    if (j.TypeCode == (int)5016)
+                    if (j.TypeCode == (int)LispDataType.ListBegin)
                     {
                         isArrayStartFlg = true;
                         continue;
                     }
-                    if (j.TypeCode == (int)5017)
+                    if (j.TypeCode == (int)LispDataType.ListEnd)
                     {
                         isArrayStartFlg = false;
                         break;
                     }
-                    // Only items between the first list open (5016) and the next list close (5017)
+                    // Only items between the first list open and the next list close
                     // are collected. Any string seen inside the list also replaces the file name.
                     if (isArrayStartFlg)
                     {
@@ -815,11 +816,11 @@ namespace Wire
                 // An empty or missing list produces a zero-length file. The function returns 0 on
                 // success and -1 if the write fails.
                 File.WriteAllBytes(filename, byteArray.ToArray());
-                ret.Add(new TypedValue((int)5003, 0));
+                ret.Add(new TypedValue((int)LispDataType.Int16, 0));
             }
             catch (Exception e)
             {
-                ret.Add(new TypedValue((int)5003, -1));
+                ret.Add(new TypedValue((int)LispDataType.Int16, -1));
             }
             return ret;
         }
