@@ -174,12 +174,11 @@ public class text
                 {
                     Entity ent = (Entity)myTrans.GetObject(selRes.Value[i].ObjectId, OpenMode.ForRead);
                     ents.Add(ent);
-                    // Despite the variable names, h is the X extent and w the Y extent of the
-                    // bounding box; for text the X span is its width.
-                    var h = ent.GeometricExtents.MaxPoint.X - ent.GeometricExtents.MinPoint.X; h = Math.Abs(h);
-                    var w = ent.GeometricExtents.MaxPoint.Y - ent.GeometricExtents.MinPoint.Y; w = Math.Abs(w);
-                    ed.WriteMessage("文字高度为:" + w);
-                    ed.WriteMessage("文字宽度为:" + h);
+                    // For text the X span of the bounding box is its width, the Y span its height.
+                    var w = ent.GeometricExtents.MaxPoint.X - ent.GeometricExtents.MinPoint.X; w = Math.Abs(w);
+                    var h = ent.GeometricExtents.MaxPoint.Y - ent.GeometricExtents.MinPoint.Y; h = Math.Abs(h);
+                    ed.WriteMessage("文字高度为:" + h);
+                    ed.WriteMessage("文字宽度为:" + w);
                     // The printed range is the extents' min and max corners, not the text
                     // insertion point.
                     ed.WriteMessage("文字插入点为:" + ent.GeometricExtents.MinPoint + "-" + ent.GeometricExtents.MaxPoint);
