@@ -139,17 +139,16 @@ namespace Fenbevia
         }
 
         /// <summary>
-        /// The workstation value is an int despite the parameter name, and it fills the frame's
-        /// workstation attribute.
+        /// The workstation value is an int, and it fills the frame's workstation attribute.
         /// </summary>
-        public virtual bool SetWorkCode(int page)
+        public virtual bool SetWorkCode(int workCode)
         {
             if(this.framObj == ObjectId.Null)
             {
                 return false;
             }
             Dictionary<string, string> frame = new Dictionary<string, string>();
-            frame.Add("工位", page.ToString());
+            frame.Add("工位", workCode.ToString());
             AttribBlock.UpdateBlockAttrib(this.framObj, frame);
             return true;
         }
