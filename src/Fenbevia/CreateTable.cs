@@ -77,8 +77,7 @@ namespace Fenbevia
             args.Add(new TypedValue((int)LispDataType.ListEnd));
             args.Add(new TypedValue((int)LispDataType.Text, head));
             args.Add(new TypedValue((int)LispDataType.Point3d, insertPoint));
-            ResultBuffer rb = new ResultBuffer();
-            rb = CallLisp.CallLispFunction(args);
+            ResultBuffer rb = CallLisp.CallLispFunction(args);
             if (rb == null)
             {
                 throw new SystemException("调用表格绘制函数错误！");

@@ -483,8 +483,7 @@ namespace Wire
             //进行格式整理（每个单独一行）
             foreach (StringTable piece in pieces)
             {
-                List<string> nums = new List<string>();
-                nums = piece.Select(p => p["端子数量"]).ToList();
+                List<string> nums = piece.Select(p => p["端子数量"]).ToList();
                 nums = nums.Distinct().ToList();
                 // Mismatched counts or duplicate indexes are only reported. A row is still
                 // produced.

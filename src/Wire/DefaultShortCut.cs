@@ -238,8 +238,7 @@ namespace Wire
                 }
 
                 //判断公司编码，调用数据标定规则
-                string company = "";
-                company = CallLisp.GetCompanyCode();
+                string company = CallLisp.GetCompanyCode();
                 AllShortCut cuts;
                 string curys = CallLisp.GetColor();
                 // The company code selects the customer wizard. A colour table is attached only

@@ -60,8 +60,7 @@ namespace Wire
             {                
                 // The company code picks the drawing style; it is compared as text, so "9" and
                 // "09" are different codes.
-                string companyCode = "";
-                companyCode = CallLisp.GetCompanyCode();//添加了单位代码
+                string companyCode = CallLisp.GetCompanyCode();//添加了单位代码
                 string curys = CallLisp.GetColor();
                 // Fields are set by casting to the concrete style, so each branch has to create
                 // exactly the type it casts to.

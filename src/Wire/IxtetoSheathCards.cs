@@ -311,8 +311,7 @@ namespace Wire
             }
             List<EntityPack> Items = new List<EntityPack>();
             // 基于外框打包
-            Point3d dp = startPoint;
-            dp = new Point3d(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3d dp = new Point3d(startPoint.X, startPoint.Y, startPoint.Z);
             while (ids.Count > 0)
             {
                 EntityPack pack = new EntityPack();

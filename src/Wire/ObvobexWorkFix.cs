@@ -246,8 +246,7 @@ namespace Wire
             //先处理T接短路线和结合线，然后处理绞线和护套线
 
             //获取存在结合线的线号列表
-            StringTable shortwires = new StringTable();
-            shortwires = new StringTable(sourceContent.FindAll(p => p.Keys.Contains("短路线号")));
+            StringTable shortwires = new StringTable(sourceContent.FindAll(p => p.Keys.Contains("短路线号")));
             StringPair shortings = new StringPair();
             foreach (StringPair key in shortwires)
             {

@@ -338,8 +338,7 @@ namespace Wire
         /// </summary>
         protected void _draw_squre_text(Point2d insert, string infor,char al)
         {
-            ObjectId objid = new ObjectId();
-            objid = default(ObjectId);
+            ObjectId objid = default(ObjectId);
             // ' 中线文字
             var text = infor;
             var tc = al;

@@ -60,16 +60,14 @@ namespace Wire
                 var colorObj = new WireColor(colorDict);
                 for (int i = 0; i < wires.Count; i++)
                 {
-                    var row = new Fenbevia.StringPair();
-                    row = wires[i];
+                    var row = wires[i];
                     if (row.Keys.Contains("颜色")&& row["颜色"] != "")
                     {
                         // Colour parsing runs only when a colour dictionary was supplied and the
                         // wire has a colour. Without one, recorded colours are drawn unchanged.
                         row = wires[i] = colorObj.RecordColorParse(wires[i]);
                         string recordColor = row["颜色"];
-                        string drawColor = "";
-                        drawColor = colorObj.ecColorTrans(recordColor);
+                        string drawColor = colorObj.ecColorTrans(recordColor);
                         // When the colour has no translation, the recorded value is kept as it is.
                         if (drawColor!="")
                         {

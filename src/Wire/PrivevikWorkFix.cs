@@ -155,8 +155,7 @@ namespace Wire
 
             // Connectors of this station decide which positions the material list covers.
             StringPair s1 = new StringPair(new string[] { "工位" }, new string[] { workCode });
-            var conn1 = connect;
-            conn1 = connect ^ s1;
+            var conn1 = connect ^ s1;
 
             // 获取在预装图上的连接器
             var locations = new List<string>();

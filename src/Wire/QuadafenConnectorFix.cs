@@ -94,7 +94,6 @@ namespace Wire
         protected void _draw_squre_text(Point2d insert, string infor, char al)
         {
             ObjectId entityid = new ObjectId();
-            entityid = new ObjectId();
             char a = al;
             CadSimpleSkitch skitch_s = new CadSimpleSkitch();
             //绘制插头信息文本

@@ -51,7 +51,6 @@ namespace Wire
                 string dwgcode = "";
                 if(values[5] != "")
                 {
-                    dwgcode = "";
                     dwgcode=_get_dwgterminalcode("端子",values[5]);
                     // Terminal codes are replaced by supplier codes; with no match the field
                     // becomes "".
@@ -59,7 +58,6 @@ namespace Wire
                 }
                 if (values[6] != "")
                 {
-                    dwgcode = "";
                     dwgcode = _get_dwgterminalcode("端子", values[6]);
                     values[6] = dwgcode;
                 }

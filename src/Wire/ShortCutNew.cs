@@ -340,8 +340,7 @@ namespace Wire
                     }
                     else
                     {
-                        var wire = new StringPair();
-                        wire = new StringPair() + tableOfWire[0];
+                        var wire = new StringPair() + tableOfWire[0];
                         var wirePath = Regex.Split(wire["途径"], "-").ToList();
                         if (wirePath.Find(p => p == (shortLocation)) == null)
                         {

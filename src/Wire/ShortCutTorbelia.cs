@@ -580,8 +580,7 @@ namespace Wire
                 pageVert += 1;
             }
             double vertDiff = 5;
-            int subHeight = 0;
-            subHeight = pageVert * 10;
+            int subHeight = pageVert * 10;
 
             EntityPack pack = new EntityPack();
             pack.minShift = new Point2d(0,  - subHeight);

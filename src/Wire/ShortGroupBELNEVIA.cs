@@ -64,8 +64,7 @@ namespace Wire
                 // entity twice.
                 for(int x = 0; x < entitys.Count(); x++)
                 {
-                    ObjectId oldllt = new ObjectId();
-                    oldllt = entitys[x];
+                    ObjectId oldllt = entitys[x];
                     spentitys.Add(oldllt);
                 }
             }

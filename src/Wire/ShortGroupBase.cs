@@ -764,8 +764,7 @@ namespace Wire
                     throw new System.SystemException("短路组各点路点之间没有相互联通...");
                 }
 
-                List<List<string>> loopss = new List<List<string>>();
-                loopss = bcheck.getBreakDist();
+                List<List<string>> loopss = bcheck.getBreakDist();
 
                 //收集需要断开的路点编码
                 List<string> BrokenLoops = new List<string>();

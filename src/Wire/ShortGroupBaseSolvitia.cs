@@ -85,8 +85,7 @@ namespace Wire
             var tmp_objs = ShortGroup.spentitys;
             if (tmp_objs.Count() > 0)
             {
-                var minpoint = new Point3d();
-                minpoint = EntityQuery.MinCorner(tmp_objs);
+                var minpoint = EntityQuery.MinCorner(tmp_objs);
 
                 var maxpoint = EntityQuery.MaxCorner(tmp_objs);
                 width = maxpoint.X - minpoint.X;

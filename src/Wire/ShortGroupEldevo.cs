@@ -63,8 +63,7 @@ namespace Wire
                 List<ObjectId> entitys = shortNode.allEntity;
                 for (int i = 0; i < entitys.Count(); i++)
                 {
-                    ObjectId entity = new ObjectId();
-                    entity = entitys[i];
+                    ObjectId entity = entitys[i];
                     spentitys.Add(entity);
                 }
                 

@@ -60,8 +60,7 @@ namespace Wire
                 var vlist = p.allEntity;
                 for (int k = 0; k < vlist.Count(); k++)
                 {
-                    ObjectId gg = new ObjectId();
-                    gg = vlist[k];
+                    ObjectId gg = vlist[k];
                     spentitys.Add(gg);
                 }
             }

@@ -58,8 +58,7 @@ namespace Wire
 
                 for (int i = 0; i < objects.Count(); i++)
                 {
-                    var entity = new ObjectId();
-                    entity = objects[i];
+                    var entity = objects[i];
                     spentitys.Add(entity);
                 }
             }

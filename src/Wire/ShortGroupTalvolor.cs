@@ -770,8 +770,7 @@ namespace Wire
                     List<ObjectId> ents = node.allEntity;
                     for (int i = 0; i < ents.Count(); i++)
                     {
-                        ObjectId ent = new ObjectId();
-                        ent = ents[i];
+                        ObjectId ent = ents[i];
                         spentitys.Add(ent);
                     }
                 }

@@ -63,8 +63,7 @@ namespace Wire
                 int i = 0;
                 while (i < allEntity.Count())
                 {
-                    ObjectId objectId = new ObjectId();
-                    objectId = allEntity[i];
+                    ObjectId objectId = allEntity[i];
                     this.spentitys.Add(objectId);
                     int num = 1;
                     i += num;

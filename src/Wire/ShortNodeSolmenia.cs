@@ -747,8 +747,7 @@ namespace Wire
                 var onegtp = node.allEntity;
                 for (int i=0;i< onegtp.Count();i++)
                 {
-                    ObjectId one = new ObjectId();
-                    one = onegtp[i];
+                    ObjectId one = onegtp[i];
                     spentitys.Add(one);
                 }
 

@@ -380,8 +380,7 @@ public class ShortNodeTalladex: ShortNode
                 var b = i.allEntity;
                 for (int j = 0; j < b.Count(); j++)
                 {
-                    var a = new ObjectId();
-                    a = b[j];
+                    var a = b[j];
                     this.spentitys.Add(a);
                 }
             }

@@ -64,8 +64,7 @@ namespace Wire
 
             List<StringTable> sptable = nsp.wireGroups;
             Point3d insertpoint = startPoint;
-            Point3d pt = new Point3d();
-            pt = insertpoint + new Vector3d(0, 0, 0);
+            Point3d pt = insertpoint + new Vector3d(0, 0, 0);
             // The first exception ends the whole run; cards drawn before it stay in the drawing
             // and in cards.
             try

@@ -366,8 +366,7 @@ namespace Wire
                     sum += int.Parse(spliced[i]["裁线长度"]);
                 }
             }
-            int leftNum = 0;
-            leftNum = totalNum - sum;
+            int leftNum = totalNum - sum;
             // For example, with a total of 300 and earlier segments of 85 and 140, the last
             // segment becomes 75. A remainder of 0 keeps the computed length, and a negative
             // remainder is written as it is.

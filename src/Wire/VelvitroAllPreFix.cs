@@ -140,7 +140,6 @@ namespace Wire
                 // and only the last group can be short.
                 for(int i = 0; i < fix.workfixlist.Count; i+= divide)
                 {
-                    tempList = new List<List<ObjectId>>();
                     tempList = fix.workfixlist.Skip(i).Take(divide).ToList();
                     packList.Add(tempList);
                 }

@@ -475,8 +475,7 @@ namespace Wire
                 llen++;
             }
             double baseOfTable = 5;
-            int heiOfTable = 0;
-            heiOfTable = llen * 10;
+            int heiOfTable = llen * 10;
             EntityPack pack = new EntityPack();
             pack.minShift = new Point2d(0, -heiOfTable);
             pack.maxShift = new Point2d(200, 0);

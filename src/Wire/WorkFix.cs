@@ -215,8 +215,7 @@ namespace Wire
         {
             // ents is the same list object as workfixlist, not a copy. Pack is expected to remove
             // the groups it places; otherwise this loop never ends.
-            List<List<ObjectId>> ents = new List<List<ObjectId>>();
-            ents = workfixlist;
+            List<List<ObjectId>> ents = workfixlist;
             List<List<ObjectId>> all = new List<List<ObjectId>>(workfixlist);
             EntityPack ep;
             

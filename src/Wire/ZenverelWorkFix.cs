@@ -35,8 +35,7 @@ namespace Wire
         /// <returns></returns>
         private StringTable _prepare_mat_info()
         {
-            StringTable temp = new StringTable();
-            temp = new StringTable(this.sourceContent.FindAll(p => p["块名"] == "连接器" || p["块名"] == "虚拟连接器"));
+            StringTable temp = new StringTable(this.sourceContent.FindAll(p => p["块名"] == "连接器" || p["块名"] == "虚拟连接器"));
           
             temp = temp ^ new StringPair(new string[] { "工位" }, new string[] { this.workCode });
             List<string> tempList = new List<string>();
