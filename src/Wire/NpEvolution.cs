@@ -198,7 +198,7 @@ namespace Wire
 
             if (result2.Count() > 0)
             {
-                for (int i = 0; i < ((Int32)result2.Count()); i++)
+                for (int i = 0; i < result2.Count(); i++)
                 {
                     String info = "";
                     StringPair duanzi = result2[i];

@@ -114,7 +114,7 @@ namespace Wire
                         {
                             StringPair lineInfo = lineFinds[0];
                             sideWire["裁线长度"] = lineInfo["裁线长度"] + "-" +
-                                Math.Round((double)double.Parse(sideWire["裁线长度"])).ToString();
+                                Math.Round(double.Parse(sideWire["裁线长度"])).ToString();
                         }
                     }
                     return;
