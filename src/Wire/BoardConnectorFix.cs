@@ -84,15 +84,15 @@ namespace Wire {
         }
 
         protected override void _draw_wire() {    //绘制导线
-            var _1 = this.sourceContent + new StringTable();
+            var wireRows = this.sourceContent + new StringTable();
             // Only records that carry a wire number are kept, then they are filtered to this
             // position.
-            _1.RemoveAll(p => !p.Keys.Contains("线号"));
+            wireRows.RemoveAll(p => !p.Keys.Contains("线号"));
             string[] field = new string[] { "位置" };
             string[] value = new string[] { this.gx};
-            var _2 = new StringPair(field, value);
+            var position = new StringPair(field, value);
 
-            var _3 = _1^_2;
+            var positionWires = wireRows^position;
 
             //如果颜色字典不为空，那么根据颜色字典对原先读取的线色进行解析
             string not_record_color = "";
@@ -103,12 +103,12 @@ namespace Wire {
                 WireColor color = new WireColor(this.colorDict);
 
 
-                for(int i= 0; i < _3.Count; i++) {
-                    if(_3[i]["颜色"]!="") {
-                        _3[i] = color.RecordColorParse(_3[i]); //将颜色字典中的解析录入到接线记录中去
+                for(int i= 0; i < positionWires.Count; i++) {
+                    if(positionWires[i]["颜色"]!="") {
+                        positionWires[i] = color.RecordColorParse(positionWires[i]); //将颜色字典中的解析录入到接线记录中去
                     }
                     else {
-                        not_record_color += _3[i]["线号"]+" ";                //记录下为空的线色以供用户提醒
+                        not_record_color += positionWires[i]["线号"]+" ";                //记录下为空的线色以供用户提醒
                     }
                 }
                 //提示颜色为空的线号 
@@ -118,13 +118,13 @@ namespace Wire {
             }
             // Each record is drawn twice: first as colour rings, then as text on a new instance
             // that has the title values and curve settings. Both instances go into _wires.
-            foreach (var item in _3) {
+            foreach (var item in positionWires) {
                 WireFix wire = new BoardWireFix(item, this._shift);
                 wire.DrawSeHuan();
                 this._wires.Add(wire);
                 this.entitys.AddRange(wire.entitys);
             }
-            foreach (var item in _3) {
+            foreach (var item in positionWires) {
                 WireFix wire = new BoardWireFix(item, this._shift);
                 wire.colorDict = colorDict;
                 ((BoardWireFix)wire).tilesContent = this.tilesContent;
@@ -184,15 +184,15 @@ namespace Wire {
 
             // Real and virtual connector blocks at this position are both accepted. Only the first
             // match is inserted, and having none throws.
-            var _1 = this.sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "连接器", this.gx});
-            _1 += this.sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "虚拟连接器", this.gx });
-            if(_1.Count() > 0) {
-                var description = _1[0];
+            var connectors = this.sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "连接器", this.gx});
+            connectors += this.sourceContent ^ new StringPair(new string[] { "块名", "位置" }, new string[] { "虚拟连接器", this.gx });
+            if(connectors.Count() > 0) {
+                var description = connectors[0];
                 var id = AttribBlock.InsertBlock(description, this._shift);
                 this.entitys.Add(id);
-                var _2 = new List<ObjectId>();
-                _2.Add(id);
-                this.allentitys.Add(_2);
+                var connectorGroup = new List<ObjectId>();
+                connectorGroup.Add(id);
+                this.allentitys.Add(connectorGroup);
             }
             else {
                 throw new System.Exception("在位置"+this.gx+"没有找到对应的连接器属性块请核查。");
@@ -201,9 +201,7 @@ namespace Wire {
 
         public virtual void pack() {
             
-            var insertPoint = new Point2d();
-
-            insertPoint = this.insertPoint;
+            var insertPoint = this.insertPoint;
 
             // The loop ends only once Pack has removed the items from allentitys.
             while (this.allentitys.Count() > 0) {
