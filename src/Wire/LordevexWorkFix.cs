@@ -253,18 +253,18 @@ namespace Wire
             List<StringTable> wires_result_changed = new List<StringTable>();
             // A new chunk starts at every 24th wire, so 50 wires make chunks of 24, 24 and 2.
             int flagT = 0;
-            StringTable aaa = null;
+            StringTable pageRows = null;
             foreach (StringPair key in wire_result)
             {
                 if (flagT % 24 == 0)
                 {
-                    aaa = new StringTable();
-                    aaa.Add(key);
-                    wires_result_changed.Add(aaa);
+                    pageRows = new StringTable();
+                    pageRows.Add(key);
+                    wires_result_changed.Add(pageRows);
                 }
                 else
                 {
-                    aaa.Add(key);
+                    pageRows.Add(key);
                 }
                 flagT = flagT + 1;
             }
@@ -276,13 +276,13 @@ namespace Wire
                 // Parts are chunked in nines, so 20 parts make chunks of 9, 9 and 2.
                 if (flagP % 9 == 0)
                 {
-                    aaa = new StringTable();
-                    aaa.Add(key);
-                    mat_result_changed.Add(aaa);
+                    pageRows = new StringTable();
+                    pageRows.Add(key);
+                    mat_result_changed.Add(pageRows);
                 }
                 else
                 {
-                    aaa.Add(key);
+                    pageRows.Add(key);
                 }
                 flagP = flagP + 1;
             }

@@ -210,16 +210,16 @@ namespace Wire
 
             // Wires are split into pages of 24 rows and parts into pages of 17, e.g. 50 wires make
             // pages of 24, 24 and 2.
-            List<Fenbevia.StringTable> div34y = new List<Fenbevia.StringTable>(); int i = 0; Fenbevia.StringTable qwe = null; foreach (Fenbevia.StringPair item in wies) { if (i % 24 == 0) { qwe = new Fenbevia.StringTable(); qwe.Add(item); div34y.Add(qwe); } else { qwe.Add(item); }; i++; }
-            List<Fenbevia.StringTable> div34k = new List<Fenbevia.StringTable>(); i = 0; foreach (Fenbevia.StringPair item in mets) { if (i % 17 == 0) { qwe = new Fenbevia.StringTable(); qwe.Add(item); div34k.Add(qwe); } else { qwe.Add(item); }; i++; }
+            List<Fenbevia.StringTable> wirePages = new List<Fenbevia.StringTable>(); int i = 0; Fenbevia.StringTable pageRows = null; foreach (Fenbevia.StringPair item in wies) { if (i % 24 == 0) { pageRows = new Fenbevia.StringTable(); pageRows.Add(item); wirePages.Add(pageRows); } else { pageRows.Add(item); }; i++; }
+            List<Fenbevia.StringTable> partPages = new List<Fenbevia.StringTable>(); i = 0; foreach (Fenbevia.StringPair item in mets) { if (i % 17 == 0) { pageRows = new Fenbevia.StringTable(); pageRows.Add(item); partPages.Add(pageRows); } else { pageRows.Add(item); }; i++; }
 
             {
                 Dictionary<int, Point3d> points = new Dictionary<int, Point3d>();
                 // The larger of the wire and parts page counts drives the page count, and each
                 // sheet is placed 220 units above the previous one.
-                if (div34y.Count > 0)
+                if (wirePages.Count > 0)
                 {
-                    for (int j = 0; j < Math.Max(div34y.Count, div34k.Count); j++)
+                    for (int j = 0; j < Math.Max(wirePages.Count, partPages.Count); j++)
                     {
                         points.Add(j, startPoint);
 
@@ -227,7 +227,7 @@ namespace Wire
                         tileContent1.Add("块名", "三贤分装图"); tileContent1.Add("插入点X", "0.0"); tileContent1.Add("插入点Y", "0.0");
                         Fenbevia.StringTable stPairs = new Fenbevia.StringTable();
                         int k = 0;
-                        foreach (Fenbevia.StringPair w1 in (j < div34y.Count ? div34y[j] : new Fenbevia.StringTable()))
+                        foreach (Fenbevia.StringPair w1 in (j < wirePages.Count ? wirePages[j] : new Fenbevia.StringTable()))
                         {
                             k++;
                             Fenbevia.StringPair wp = new Fenbevia.StringPair();
@@ -239,9 +239,9 @@ namespace Wire
 
                         Fenbevia.StringTable stPairs1 = new Fenbevia.StringTable();
                         k = 0;
-                        if (j < div34k.Count)
+                        if (j < partPages.Count)
                         {
-                            foreach (Fenbevia.StringPair w1 in div34k[j])
+                            foreach (Fenbevia.StringPair w1 in partPages[j])
                             {
                                 k++;
                                 Fenbevia.StringPair wp = new Fenbevia.StringPair();
@@ -254,8 +254,8 @@ namespace Wire
                         blockString.Add(tileContent1);
                         // Merges all row pairs and the title pair into one attribute set for the
                         // single block insert.
-                        Fenbevia.StringPair fianlBlockCon = blockString.Aggregate((p, n) => n = n + p);
-                        id = Fenbevia.AttribBlock.InsertBlock(fianlBlockCon, startPoint);
+                        Fenbevia.StringPair finalBlockContent = blockString.Aggregate((p, n) => n = n + p);
+                        id = Fenbevia.AttribBlock.InsertBlock(finalBlockContent, startPoint);
                         startPoint = startPoint + new Vector3d(0, 220 + 0, 0);
                         List<ObjectId> blockEnts = new List<ObjectId>();
                         blockEnts.Add(id);
@@ -268,18 +268,18 @@ namespace Wire
                 {
                     // With no wires, parts pages alone are drawn, each 350 units above the
                     // previous one.
-                    if (div34k.Count > 0)
+                    if (partPages.Count > 0)
                     {
-                        for (int j = 0; j < div34k.Count; j++)
+                        for (int j = 0; j < partPages.Count; j++)
                         {
                             points.Add(j, startPoint);
                             tileContent1.Remove("块名"); tileContent1.Remove("插入点X"); tileContent1.Remove("插入点Y");
                             tileContent1.Add("块名", "三贤分装图"); tileContent1.Add("插入点X", "0.0"); tileContent1.Add("插入点Y", "0.0");
                             int k = 0;
                             Fenbevia.StringTable stPairs1 = new Fenbevia.StringTable();
-                            if (j < div34k.Count)
+                            if (j < partPages.Count)
                             {
-                                foreach (Fenbevia.StringPair w1 in div34k[j])
+                                foreach (Fenbevia.StringPair w1 in partPages[j])
                                 {
                                     k++;
                                     Fenbevia.StringPair wp = new Fenbevia.StringPair();
@@ -289,8 +289,8 @@ namespace Wire
                             }
                             Fenbevia.StringTable blockString = stPairs1;
                             blockString.Add(tileContent1);
-                            Fenbevia.StringPair fianlBlockCon = blockString.Aggregate((p, n) => n = n + p);
-                            id = Fenbevia.AttribBlock.InsertBlock(fianlBlockCon, startPoint);
+                            Fenbevia.StringPair finalBlockContent = blockString.Aggregate((p, n) => n = n + p);
+                            id = Fenbevia.AttribBlock.InsertBlock(finalBlockContent, startPoint);
                             startPoint = startPoint + new Vector3d(0, 350, 0);
                             List<ObjectId> blockEnts = new List<ObjectId>();
                             blockEnts.Add(id);
