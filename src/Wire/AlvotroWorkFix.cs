@@ -123,22 +123,6 @@ namespace Wire
         }
 
         /// <summary>
-        /// Returns true only if every character is an ASCII digit 0-9, so decimals, signs and
-        /// spaces fail; an empty string returns true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for(int i =0;i<temp.Length;i++)
-            {
-                int order = temp[i];
-                if (order<48||order>57)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-        /// <summary>
         /// 绘制工位装配图的信息表
         /// </summary>
         protected override void DrawTable()

@@ -236,17 +236,6 @@ namespace Wire
             }
             return resultTable;
         }
-        //是否为数字
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char tempChar = temp[i];
-                if (tempChar < '0' || tempChar > '9')
-                    return false;
-            }
-            return true;
-        }
         /// <summary>
         /// 绘制表格
         /// </summary>

@@ -200,23 +200,6 @@ namespace Wire
             return offsetMat;
         }
         /// <summary>
-        /// True only if every character is an ASCII digit 0-9; an empty string returns true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {//判断字符串是否全为数字
-            for (int i = 0; i < temp.Length; i++)
-            {
-                // Characters are compared by code point, so Chinese text is simply non-numeric.
-                char tempbyte = temp[i];
-                //判断是否为数字
-                if (tempbyte < 48 || tempbyte > 57)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-        /// <summary>
         /// Merges title, wire and material rows into one attribute set and inserts it as a single
         /// card block.
         /// </summary>

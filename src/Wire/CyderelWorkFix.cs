@@ -168,22 +168,6 @@ namespace Wire
         }
 
         /// <summary>
-        /// 判断字符串是否为数字
-        /// </summary>
-        /// <param name="temp">要判断的字符串</param>
-        /// <returns></returns>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)//对输入的字符逐一进行判断 
-            {
-                int asciiCode = temp[i];
-                if ((asciiCode < 48 || asciiCode > 57))
-                    return false; //如果不是数字则返回false 
-            }
-            return true; //全部是数字则返回true
-        }
-
-        /// <summary>
         /// 绘制预装配表的关键方法，绘制和绘制结束位置相关的参数均在此方法中求取和设定
         /// </summary>
         protected override void DrawTable()

@@ -205,22 +205,6 @@ namespace Wire
             return _mt3_b;
         }
 
-		/**
-		 * 这是个判断数值的函数
-		 */
-		public bool bolNum(string temp) {
-
-			// Only ASCII digits pass, so "1.5" and "-1" fail; an empty string passes,
-			// but callers screen empties first.
-			for (int i = 0; i < temp.Length; i++)
-			{
-				int tempByte = temp[i];
-				if (tempByte < 48 || tempByte > 57)
-					return false;
-			}
-			return true;
-		}
-
 
 		/**
          * 执行过程：数据整理【SheetB、SheetC】->

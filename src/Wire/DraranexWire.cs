@@ -445,23 +445,6 @@ namespace Wire
             return tempA;
         }
 
-	    /// <summary>
-	    /// True only when every character is an ASCII digit 0 to 9. An empty string also returns
-	    /// true, but the caller never passes one.
-	    /// </summary>
-	    public bool bolNum(string temp)
-    	{
-        	for (int i = 0; i < temp.Length; i++)
-        	{
-           		int tempbyte = temp[i];
-            	if (tempbyte < 48 || tempbyte > 57)
-            	{
-                	return false;
-            	}
-        	}
-        	return true;
-    	}
-
         protected override void DrawTable()
         {
             List<ObjectId> ents = new List<ObjectId>();

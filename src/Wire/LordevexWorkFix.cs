@@ -201,23 +201,6 @@ namespace Wire
             return mat_result;
         }
 
-        /// <summary>
-        /// True only when every character is an ASCII digit 0 to 9, so "1.5" or "-1" fails; an
-        /// empty string gives true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char val = temp[i];
-                if (val < 48 || val > 57)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
 
         /// <summary>
         /// 绘制图框

@@ -417,22 +417,6 @@ namespace Wire
 
         }
 
-        /// <summary>
-        /// Returns true only when every character is an ASCII digit 0 to 9. An empty string returns
-        /// true, and "1.5" returns false.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char c = temp[i];
-                if (c < 48 || c > 57)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
         #endregion
 
 

@@ -119,31 +119,6 @@ namespace Wire
             return tt;
         }
 
-        /// <summary>
-        /// 判断数量是否为数字
-        /// </summary>
-        /// <param name="temp">字符串</param>
-        /// <returns></returns>
-        public bool bolNum(string temp)
-        {
-            // Only digits 0–9 count, so decimals, signs and spaces are rejected. An empty string
-            // returns true and would then fail double.Parse.
-            for (int i = 0; i <temp.Length; i++)
-            {
-                char tempChar = temp[i];
-                if (tempChar >= '0' && tempChar <= '9')
-                {
-
-                }
-                else  
-                
-                {
-                    return false  ;
-                }
-            }
-            return true ;
-        }
-
   
 
         //绘制外框，通过工位页码状况判断   按页绘制   

@@ -298,24 +298,6 @@ namespace Wire
             return mat_list_tr1;
         }
 
-        /// <summary>
-        /// True only when every character is an ASCII digit. An empty string also returns true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int m = 0; m < temp.Length; m++)
-            {
-                char tempChar = temp[m];
-                if ((tempChar >= '0') && (tempChar <= '9'))
-                { }
-                else
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
         protected override void DrawTable()
         {
             var workfix = new List<ObjectId>();

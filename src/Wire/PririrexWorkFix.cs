@@ -178,24 +178,6 @@ namespace Wire
         }
 
         /// <summary>
-        /// True only when every character is an ASCII digit '0'..'9'; signs and decimal points give
-        /// false, and an empty string gives true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)   //遍历字符串
-            {
-                char b = temp[i];  //取出每一个字符
-                if (b < 48 || b > 57)  //判断是否全部符合数字的码值
-                {
-                    return false;
-                }
-            }
-
-            return true;
-        }
-
-        /// <summary>
         /// 绘制工艺卡本体，绘制后保存startpoint
         /// </summary>
         protected override void DrawTable()

@@ -239,22 +239,6 @@ namespace Wire
         }
 
         /// <summary>
-        /// 判断材料数量是否为正整数。
-        /// </summary>
-        /// <param name="temp"></param>
-        /// <returns></returns>
-        public bool bolNum(string temp) {
-            for (int i = 0; i < temp.Length; i++) {
-                char ascii = temp[i];
-                // Any non-digit character fails, so "-1" and "2.5" return false.
-                if (ascii < '0' || ascii > '9') {
-                    return false; 
-                }
-            }
-            return true;
-        }
-
-        /// <summary>
         /// inherited from workfix class, do specific thing
         /// and it's the place of the core code
         /// </summary>

@@ -164,18 +164,6 @@ namespace Wire
 
             return rettable;
         }
-        public bool bolNum(string temp)
-        {
-            // Only ASCII '0'–'9' pass, so signs, decimal points and spaces fail. An empty string
-            // passes vacuously, but empty quantities are filtered out before this call.
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char ppp = temp[i];
-                if ((ppp < 48) || (ppp > 57))
-                    return false;
-            }
-            return true;
-        }
         protected override void DrawTable()
         {
             //填充成和3D软件需要一样的

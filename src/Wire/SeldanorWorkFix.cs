@@ -203,20 +203,6 @@ namespace Wire
                }
            }
         }
-        /// <summary>
-        /// True only when every character is '0'-'9'; an empty string returns true, and a sign or
-        /// decimal point returns false.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char tempChar = temp[i];
-                if (tempChar < '0' || tempChar > '9')
-                    return false;
-            }
-            return true;
-        }
 
         /// <summary>
         /// Draws one frame for every 24 wires; material rows are paged 8 per frame, and extra

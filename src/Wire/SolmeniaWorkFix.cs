@@ -170,22 +170,6 @@ namespace Wire
                 return matsResult;
             }
         }//物料部分
-        /// <summary>
-        /// True only if every character is an ASCII digit from '0' to '9'. An empty string returns
-        /// true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; ++i)
-            {
-                char chr = temp[i];
-                if ((chr < 48) || (chr > 57))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
         override protected void DrawTable()
         {
             ObjectId id = new ObjectId();

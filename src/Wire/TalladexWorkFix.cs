@@ -110,20 +110,6 @@ namespace Wire
         public TalladexWorkFix(string WorkCode, StringTable SourceContent, StringPair TilesContent, Point3d StartPoint, List<ObjectId> AllDwg) : base(WorkCode, SourceContent, TilesContent, StartPoint, AllDwg) { }
         
         /// <summary>
-        /// True only if every character is an ASCII digit 0–9; an empty string returns true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                int ch = temp[i];
-                if (ch < 48 || ch > 57)
-                    return false;
-            }
-            return true;
-        }
-        
-        /// <summary>
         /// Left empty, so no table is drawn on these sheets.
         /// </summary>
         protected override void DrawTable()

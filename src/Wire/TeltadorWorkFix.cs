@@ -123,25 +123,6 @@ namespace Wire
 
             return _rt;
         }
-        /// <summary>
-        /// 判断字符串是否为数字类型
-        /// </summary>
-        /// <param name="temp"></param>
-        /// <returns></returns>
-        public bool bolNum(string temp)
-        {
-            // Only ASCII '0'–'9' pass, so signs, decimal points, spaces and full-width digits
-            // return false. An empty string returns true, but the caller filters empties first.
-            for (int i = 0; i < temp.Length; i++)
-            {
-                int tempbye = temp[i];
-                if (tempbye < 48 || tempbye > 57)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
         // 绘制表格
         protected override void DrawTable()
         {

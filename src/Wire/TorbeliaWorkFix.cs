@@ -174,26 +174,6 @@ namespace Wire
             }
             return buyResult;
         }
-        /// <summary>
-        /// 判断是否为数字类型
-        /// </summary>
-        /// <param name="temp"></param>
-        /// <returns></returns>
-        public bool bolNum(string temp)
-        {
-            // Accepts only ASCII digits; a decimal point or sign fails, and an empty string
-            // passes.
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char b = temp[i];
-                if (b < '0' || b > '9')
-                {
-                    return false;
-                }
-            }
-            return true;
-
-        }
 
         protected override void DrawTable()
         {

@@ -308,20 +308,6 @@ namespace Wire
             return resTab;
         }
 
-        /// <summary>
-        /// True when every character is an ASCII digit 0 to 9; an empty string gives true.
-        /// Characters above 255 give false.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                int tempByte = temp[i];
-                if ((tempByte < 48) || (tempByte > 57)) return false;
-            }
-            return true;
-        }
-
         // 重载框架
         protected override void DrawTable()
         {

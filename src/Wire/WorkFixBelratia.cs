@@ -111,21 +111,6 @@ namespace Wire
 
         }
         /// <summary>
-        /// Returns true only when every character is 0–9; an empty string also returns true.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                char tempbyte = temp[i];
-                if (tempbyte < '0' || tempbyte > '9')
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-        /// <summary>
         /// 康木预装图绘制函数
         /// </summary>
         protected override void DrawTable()

@@ -121,19 +121,6 @@ namespace Wire
             return result;
         }
         /// <summary>
-        /// Returns true for an empty string.
-        /// </summary>
-        public bool bolNum(string temp)
-        {
-            for (int i = 0; i < temp.Length; i++)
-            {
-                int inti_chartake = temp[i];
-                if (inti_chartake < 48 || inti_chartake > 57)//判断是否为数字0--9 
-                    return false;  //非数字则返回false  
-            }
-            return true;//无错误返回true   
-        }
-        /// <summary>
         /// Merges the connector table and the title into one attribute set and inserts it as a
         /// single block.
         /// </summary>
