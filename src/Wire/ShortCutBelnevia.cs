@@ -136,13 +136,11 @@ namespace Wire {
                 BlockTableRecord btr = trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
 
                 Line line = new Line(startpoint, endpoint);
+                line.SetDatabaseDefaults();
                 line.Linetype = h;
                 // The small linetype scale keeps dashes visible across the short span between the
                 // box edges.
                 line.LinetypeScale = 0.02;
-                // Database defaults are applied after the linetype is set; the dashed linetype
-                // stays only if this call leaves it in place.
-                line.SetDatabaseDefaults();
 
                 btr.AppendEntity(line);
                 trans.AddNewlyCreatedDBObject(line, true);

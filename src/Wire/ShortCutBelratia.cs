@@ -201,10 +201,10 @@ namespace Wire
                 BlockTableRecord btr = (BlockTableRecord)trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
 
                 Line line = new Line(startpoint, endpoint);
+                line.SetDatabaseDefaults();
                 line.Linetype = linetypename;
                 // Small linetype scale keeps the dashes visible at the diagram's drawing size.
                 line.LinetypeScale = 0.02;
-                line.SetDatabaseDefaults();
                 btr.AppendEntity(line);
                 trans.AddNewlyCreatedDBObject(line, true);
                 _short_ents.Add(line.Id);

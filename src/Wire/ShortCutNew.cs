@@ -1316,12 +1316,12 @@ namespace Wire
                 btr = (BlockTableRecord)trans.GetObject(bt[BlockTableRecord.ModelSpace],
                                                          OpenMode.ForWrite);
                 Line line = new Line(startpoint, endpoint);
+                line.SetDatabaseDefaults();
                 line.Linetype = ksemerLt;
                 // The very small line type scale makes the dashes show at the size of the splice
                 // box, which is only 20 wide.
                 line.LinetypeScale = 0.02;
 
-                line.SetDatabaseDefaults();
                 btr.AppendEntity(line);
                 trans.AddNewlyCreatedDBObject(line, true);
                 _short_ents.Add(line.Id);

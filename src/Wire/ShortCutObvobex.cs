@@ -168,10 +168,10 @@ namespace Wire
                 BlockTable blockTable = tr.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
                 BlockTableRecord blockTableRec = tr.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
                 Line line1 = new Line(startpoint, endpoint);
+                line1.SetDatabaseDefaults();
                 line1.Linetype = linetype;
                 // The small scale keeps the dash pattern visible at card size.
                 line1.LinetypeScale = 0.02;
-                line1.SetDatabaseDefaults();
                 blockTableRec.AppendEntity(line1);
                 tr.AddNewlyCreatedDBObject(line1, true);
                 _short_ents.Add(line1.Id);

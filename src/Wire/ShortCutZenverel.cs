@@ -209,11 +209,11 @@ namespace Wire
                 BlockTable mBlockTable = mTransactionCad.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
                 BlockTableRecord mBlockModelSpace = mTransactionCad.GetObject(mBlockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
                 Line mLine = new Line(startpoint, endpoint);
+                mLine.SetDatabaseDefaults();
                 mLine.Linetype = mName;
                 // The code's own note says the scale must stay at 0.05 or below, or the dashes do
                 // not show properly.
                 mLine.LinetypeScale = 0.02;///这个就是控制细度的 0.05以下。不管线
-                mLine.SetDatabaseDefaults();
                 mBlockModelSpace.AppendEntity(mLine);
                 mTransactionCad.AddNewlyCreatedDBObject(mLine, true);
                 _short_ents.Add(mLine.Id);

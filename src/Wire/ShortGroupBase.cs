@@ -614,9 +614,8 @@ namespace Wire
             //–- 5  把已经配置好的短路组和尝试猜一猜的短路组接到一起处理 
             StringTable newcont =
                 new StringTable();  //generate a blank one!
-            // mCurrents is merged only when at least one configured row exists. With no configured
-            // splices, newcont stays empty and no groups are produced.
-            if(temptemp.Count() > 0)
+            // With no configured splices, the inferred ones alone make the groups.
+            if(temptemp.Count() > 0 || mCurrents.Count() > 0)
             {
                 newcont = (temptemp + mCurrents);
             }

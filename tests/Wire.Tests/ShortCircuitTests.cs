@@ -161,6 +161,16 @@ namespace Wire.Tests
             List<BlockReference> frames = Drawn<BlockReference>(db, skip);
             Assert.Equal(new[] { new Point3d(0, -500, 0), new Point3d(300, -500, 0) }, frames.Select(f => f.Position));
             Assert.All(frames, f => Assert.Equal("短路工艺卡外", f.Name));
+
+            // W9 laps over S1 (搭接) on its way from C1 to C3: the lap is drawn across the card dashed
+            string[] points = (string[])Points.Clone();
+            points[1] = points[1].Replace("\"搭接\": \"\"", "\"搭接\": \"W9\"");
+            db = Open("", Wires.Concat(new[] { "W9|AVSS|0.5|R|C1|3|T100|5|C3|2|T200|6|C1-N1-S1-N2-C3|500" }).ToArray(), points,
+                string.Concat(new[] { "C1 N1 100", "N1 S1 50", "S1 N2 60", "N2 C3 80" }.Select(s => s.Split(' ')).Select(e => "," + Insert("节点长度", "E1", e[0], "E2", e[1], "L", e[2]))));
+            skip = Fixture(db);
+            Drawing.Answers("all", "all", "0,-200", "0,-500", "300,-500");
+            Drawing.Output(() => Call("wire:sharp-dcdlx", Params));
+            Assert.Single(Drawn<Line>(db, skip), l => l.Linetype == "ACAD_ISO03W100");
         }
 
         [Fact]
@@ -184,6 +194,13 @@ namespace Wire.Tests
             Assert.Equal(new[] { "S1 W1 W2 W3", "S2 W4 S3 W8", "C5-1 W6 W7" }, names);
             DBText w1 = Drawn<DBText>(db, skip).Single(t => t.TextString == "W1");
             Assert.Equal(new Point3d(-53.7, -197, 0), w1.Position);
+
+            // without a configured point, the wires that meet at C5 hole 1 still make a group
+            db = Open("", points: Points.Where(p => !p.Contains("短路点")).ToArray());
+            skip = Fixture(db);
+            Drawing.Answers("all", "all", "0,-200");
+            Drawing.Output(() => Call("wire:sharp-dlz", Params));
+            Assert.Equal(new[] { "C5-1", "W6", "W7" }, Drawn<DBText>(db, skip).Select(t => t.TextString));
         }
 
         [Fact]
