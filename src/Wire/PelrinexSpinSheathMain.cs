@@ -83,6 +83,7 @@ namespace Wire
             SpinCards rotatecard = new PelrinexSpinCards();
             rotatecard.wireContent = wireContent;
             rotatecard.tilesContent = tilesContent;
+            rotatecard.sourceContent = dwgSourceContent;
             rotatecard.startPoint = startPoint;
             rotatecard.Draw();
             rotatecard.Pack();
@@ -91,6 +92,7 @@ namespace Wire
             sheathcard.wireContent = wireContent;
             sheathcard.tilesContent = tilesContent;
             sheathcard.colorDict = colorDict;
+            sheathcard.sourceContent = dwgSourceContent;
             // The sheath card is drawn 300 drawing units to the right of the rotation card so the
             // two do not overlap.
             sheathcard.startPoint=startPoint+new Vector3d(300,0,0);

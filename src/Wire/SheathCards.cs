@@ -62,17 +62,15 @@ namespace Wire
                 return;
             }
             SpinSheathWire spinSheathWire = new SpinSheathWire();
-            // Checked before wireContent is assigned, so it sees only what the constructor
-            // produced.
-            if (spinSheathWire.wireGroups.Count < 1)
-            {
-                return;
-            }
             spinSheathWire.wireContent = this.wireContent;
             spinSheathWire.prefix = new string[] { "ht", "HT" }.ToList();
             spinSheathWire.sourceContent = this.sourceContent;
             // Prefix "ht"/"HT" selects which wire numbers form sheathed groups.
             spinSheathWire.SpinSheathGroup();
+            if (spinSheathWire.wireGroups.Count < 1)
+            {
+                return;
+            }
 
 
             Autodesk.AutoCAD.Geometry.Point3d insertPoint = this.startPoint + new Autodesk.AutoCAD.Geometry.Vector3d(0, 0, 0);

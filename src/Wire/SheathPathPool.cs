@@ -82,7 +82,7 @@ namespace Wire
                 List<string> points = way_path.Split('-').ToList();
                 List<string> leftPoints = points.Select(p => p).ToList().ToList();
                 List<string> rightPoints = points.Select(p => p).ToList().ToList();
-                leftPoints.Remove(leftPoints.Last());
+                leftPoints.RemoveAt(leftPoints.Count - 1);
                 rightPoints.Remove(rightPoints[0]);
                 for (int p = 0; p < leftPoints.Count; p++)
                 {

@@ -52,15 +52,13 @@ namespace Wire
                 return;
             }
             SpinSheathWire nsp = new SpinSheathWire();
-            // This check runs on a new instance before SpinSheathGroup fills it, so whether
-            // drawing continues depends on what the constructor sets up.
-            if (nsp.wireGroups.Count < 1)
-                return;
             nsp.wireContent = wireContent;
             // Both cases of the twisted-wire prefix are passed to the grouping.
             nsp.prefix = new List<string> { "jx", "JX" };
             nsp.sourceContent = sourceContent;
             nsp.SpinSheathGroup();
+            if (nsp.wireGroups.Count < 1)
+                return;
 
             List<StringTable> sptable = nsp.wireGroups;
             Point3d insertpoint = startPoint;

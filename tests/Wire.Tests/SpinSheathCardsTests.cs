@@ -81,7 +81,7 @@ namespace Wire.Tests
                 + Insert("节点长度", 760, "\"E1\": \"N1\", \"E2\": \"P3\", \"L\": \"280\"") + "," + Insert("端子", 790, "\"名称\": \"端子\", \"编码\": \"T-100\", \"供方编码\": \"S-100\"");
             Database db = Drawing.Open(entities, Definition("节点长度", "E1", "E2", "L") + "," + Definition("端子", "名称", "编码", "供方编码"));
             string blocks = Drawing.Folder("spin-sheath-cards");
-            foreach (string card in new[] { "绞线工艺卡2", "绞线工艺卡3", "绞线工艺卡4", "护套线工艺卡", "大连绞线工艺卡", "工艺卡卡头", "工艺卡数据", "工艺卡卡图" })
+            foreach (string card in new[] { "绞线工艺卡2", "绞线工艺卡3", "绞线工艺卡4", "护套线工艺卡", "大连绞线工艺卡", "工艺卡卡头", "工艺卡数据", "工艺卡卡图", "绞线工艺卡外框", "屏蔽线工艺卡外框" })
                 File.WriteAllText(Path.Combine(blocks, card + ".dwg"), "{ \"blocks\": [" + Definition("*Model_Space", CardTags) + "] }");
             HostApplicationServices.SupportPath.Add(blocks);
             if (code != "")
@@ -127,6 +127,27 @@ namespace Wire.Tests
             // a sheath is as long as its longest cut wire; HT2.2's stripping 35/25 is swapped to agree with HT2.1
             Assert.Equal(("850", "B", "30", "40"), (cards[2].Tags["长度"], cards[2].Tags["外被颜色"], cards[2].Tags["外被剥皮1"], cards[2].Tags["外被剥皮2"]));
             Assert.Equal(("660", "W", "25", "35"), (cards[3].Tags["长度"], cards[3].Tags["外被颜色"], cards[3].Tags["外被剥皮1"], cards[3].Tags["外被剥皮2"]));
+        }
+
+        [Fact]
+        public void TheBaseCardsAndCodeTwentyThreeDrawTheirGroups()
+        {
+            // the base cards draw a card per group
+            Database db = Open("", Wires, out _, out _);
+            StringTable table = new StringTable(new List<StringPair> { Wire("JX7.1", "100", "A-B", "T1", "T2"), Wire("JX7.2", "100", "A-B", "T1", "T2"),
+                Wire("HT7.1", "100", "A-B", "T1", "T2"), Wire("HT7.2", "100", "A-B", "T1", "T2") });
+            foreach (StringPair w in table)
+                foreach (string key in new[] { "加余量1", "加余量2", "比例余量", "裁线长度" })
+                    w.Add(key, key == "裁线长度" ? "100" : "0");
+            new SpinCards { wireContent = table }.Draw();
+            new SheathCards { wireContent = table }.Draw();
+            Assert.Equal(new[] { "绞线工艺卡2", "护套线工艺卡" }, Cards(db).Select(c => c.Name));
+
+            // 23: the sheath's length follows the node path of the selected drawing, as code 13's
+            // does, and is not the longest cut wire's 850
+            db = Open("23", Wires, out string wireTable, out _);
+            Gykjh("all", wireTable, "0,0");
+            Assert.Equal("845", Cards(db).First(c => c.Name == "护套线工艺卡").Tags["裁线长度"]);
         }
 
         [Fact]
@@ -211,6 +232,9 @@ namespace Wire.Tests
             Assert.Equal(4, group.Count);
             Assert.Equal(("N2端", "P3端"), (group.Find(w => w["线号"] == "HT3.1")["端子1"], group.Find(w => w["线号"] == "HT3.1")["端子2"]));
             Assert.Equal("P1端", group.Find(w => w["线号"] == "HT3.3")["端子1"]);
+            // a route that comes back to its start keeps its last segment
+            Assert.Equal(new[] { "P1 N1", "N1 N2", "N2 P1" }, new SheathPathPool(new StringTable(new List<StringPair> { Wire("HT4.1", "100", "P1-N1-N2-P1") }))
+                .PathPool.Select(s => string.Join(" ", s)));
         }
 
         [Fact]
