@@ -131,7 +131,7 @@ namespace Wire
                     // point is tested first and the end point only when the start does not match.
                     if (boardContent.Count() > 1)
                     {
-                        if (pwizName.Contains(line["起点位置"]))
+                        if (line.Keys.Contains("起点位置") && pwizName.Contains(line["起点位置"]))
                         {
                             StringPair vline = new StringPair();
                             vline.Add("位置", line["起点位置"]);
@@ -174,7 +174,7 @@ namespace Wire
                             }
                             posAndDic.Add(vline);
                         }
-                        else if (pwizName.Contains(line["终点位置"]))
+                        else if (line.Keys.Contains("终点位置") && pwizName.Contains(line["终点位置"]))
                         {
                             StringPair vline = new StringPair();
                             vline.Add("位置", line["终点位置"]);
@@ -214,7 +214,7 @@ namespace Wire
                     }
                     else if (boardContent.Count() == 1)
                     {
-                        if (pwizName.Contains(line["起点位置"]))
+                        if (line.Keys.Contains("起点位置") && pwizName.Contains(line["起点位置"]))
                         {
                             StringPair vline = new StringPair();
                             vline.Add("位置", line["起点位置"]);
@@ -250,7 +250,7 @@ namespace Wire
                             }
                             posAndDic.Add(vline);
                         }
-                        if (pwizName.Contains(line["终点位置"]))
+                        if (line.Keys.Contains("终点位置") && pwizName.Contains(line["终点位置"]))
                         {
                             StringPair vline = new StringPair();
                             vline.Add("位置", line["终点位置"]);

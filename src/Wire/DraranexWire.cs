@@ -54,7 +54,7 @@ namespace Wire
                     // match.
                     if (boardContent.Count() > 1)
                     {
-                        if (posits.Contains(c["起点位置"]))
+                        if (c.Keys.Contains("起点位置") && posits.Contains(c["起点位置"]))
                         {
                             StringPair m = new StringPair();
                             m.Add("位置", c["起点位置"]);
@@ -94,7 +94,7 @@ namespace Wire
                             }
                             tempc.Add(m);
                         }
-                        else if (posits.Contains(c["终点位置"]))
+                        else if (c.Keys.Contains("终点位置") && posits.Contains(c["终点位置"]))
                         {
                             StringPair m = new StringPair();
                             m.Add("位置", c["终点位置"]);
@@ -135,7 +135,7 @@ namespace Wire
                     {
                         // With a single board record, both ends are checked independently, so one
                         // record can yield two anchors.
-                        if (posits.Contains(c["起点位置"]))
+                        if (c.Keys.Contains("起点位置") && posits.Contains(c["起点位置"]))
                         {
                             StringPair m = new StringPair();
                             m.Add("位置", c["起点位置"]);
@@ -171,7 +171,7 @@ namespace Wire
                             }
                             tempc.Add(m);
                         }
-                        if (posits.Contains(c["终点位置"]))
+                        if (c.Keys.Contains("终点位置") && posits.Contains(c["终点位置"]))
                         {
                             StringPair m = new StringPair();
                             m.Add("位置", c["终点位置"]);

@@ -50,7 +50,7 @@ namespace Wire
                     // both ends.
                     if (boardContent.Count() > 1)
                     {
-                        if (Component.Contains(s["起点位置"]))
+                        if (s.Keys.Contains("起点位置") && Component.Contains(s["起点位置"]))
                         {
                             var newsps = new StringPair();
                             newsps.Add("位置", s["起点位置"]);
@@ -92,7 +92,7 @@ namespace Wire
                             }
                             pt.Add(newsps);
                         }
-                        else if (Component.Contains(s["终点位置"]))
+                        else if (s.Keys.Contains("终点位置") && Component.Contains(s["终点位置"]))
                         {
                             var newsps = new StringPair();
                             newsps.Add("位置", s["终点位置"]);
@@ -133,7 +133,7 @@ namespace Wire
                     }
                     else
                     {
-                        if (Component.Contains(s["起点位置"]))
+                        if (s.Keys.Contains("起点位置") && Component.Contains(s["起点位置"]))
                         {
                             var newsps = new StringPair();
                             newsps.Add("位置", s["起点位置"]);
@@ -170,7 +170,7 @@ namespace Wire
                             }
                             pt.Add(newsps);
                         }
-                        if (Component.Contains(s["终点位置"]))
+                        if (s.Keys.Contains("终点位置") && Component.Contains(s["终点位置"]))
                         {
                             var newsps = new StringPair();
                             newsps.Add("位置", s["终点位置"]);

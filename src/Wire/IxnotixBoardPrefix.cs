@@ -60,7 +60,7 @@ namespace Wire
                     // row, both ends are tried.
                     if (boardContent.Count() > 1)
                     {
-                        if (boardposit.Contains(p["起点位置"]))
+                        if (p.Keys.Contains("起点位置") && boardposit.Contains(p["起点位置"]))
                         {
                             var pdict = new StringPair();
                             pdict.Add("位置", p["起点位置"]);
@@ -101,7 +101,7 @@ namespace Wire
                             }
                             sellect_boardcontent.Add(pdict);
                         }
-                        else if (boardposit.Contains(p["终点位置"]))
+                        else if (p.Keys.Contains("终点位置") && boardposit.Contains(p["终点位置"]))
                         {
                             var pdict = new StringPair();
                             pdict.Add("位置", p["终点位置"]);
@@ -140,7 +140,7 @@ namespace Wire
                     }
                     else
                     {
-                        if (boardposit.Contains(p["起点位置"]))
+                        if (p.Keys.Contains("起点位置") && boardposit.Contains(p["起点位置"]))
                         {
                             var pdict = new StringPair();
                             pdict.Add("位置", p["起点位置"]);
@@ -176,7 +176,7 @@ namespace Wire
                             }
                             sellect_boardcontent.Add(pdict);
                         }
-                        if (boardposit.Contains(p["终点位置"]))
+                        if (p.Keys.Contains("终点位置") && boardposit.Contains(p["终点位置"]))
                         {
                             var pdict = new StringPair();
                             pdict.Add("位置", p["终点位置"]);

@@ -33,7 +33,7 @@ namespace Wire
 
             foreach (var item in boardContent)
             {
-                if (poses.Contains(item["起点位置"]))
+                if (item.Keys.Contains("起点位置") && poses.Contains(item["起点位置"]))
                 {
                     var sp = new StringPair();
                     sp.Add("位置", item["起点位置"]);
@@ -78,7 +78,7 @@ namespace Wire
 
                     ints.Add(sp);
                 }
-                else if (poses.Contains(item["终点位置"]))
+                else if (item.Keys.Contains("终点位置") && poses.Contains(item["终点位置"]))
                 {
                     var sp = new StringPair();
                     sp.Add("位置", item["终点位置"]);

@@ -45,7 +45,7 @@ namespace Wire
                 {
                     // The start end is checked first. A row whose start and end both match gives
                     // only the start position.
-                    if (Posits.Contains(datatables["起点位置"]))
+                    if (datatables.Keys.Contains("起点位置") && Posits.Contains(datatables["起点位置"]))
                     {
                         var pair = new StringPair();
                         pair.Add("位置", datatables["起点位置"]);
@@ -88,7 +88,7 @@ namespace Wire
                         nompal.Add(pair);
 
                     }
-                    else if (Posits.Contains(datatables["终点位置"]))
+                    else if (datatables.Keys.Contains("终点位置") && Posits.Contains(datatables["终点位置"]))
                     {
                         var pair = new StringPair();
                         pair.Add("位置", datatables["终点位置"]);

@@ -108,7 +108,7 @@ namespace Wire
                     // endpoints.
                     if (boardContent.Count() > 1)
                     {
-                        if (innerlocs.Contains(p["起点位置"]))
+                        if (p.Keys.Contains("起点位置") && innerlocs.Contains(p["起点位置"]))
                         {
                             StringPair n1 = new StringPair();
                             n1.Add("位置", p["起点位置"]);
@@ -148,7 +148,7 @@ namespace Wire
                             }
                             topoint.Add(n1);
                         }
-                        else if (innerlocs.Contains(p["终点位置"]))
+                        else if (p.Keys.Contains("终点位置") && innerlocs.Contains(p["终点位置"]))
                         {
                             StringPair n1 = new StringPair();
                             n1.Add("位置", p["终点位置"]);
@@ -187,7 +187,7 @@ namespace Wire
                     }
                     else
                     {
-                        if (innerlocs.Contains(p["起点位置"]))
+                        if (p.Keys.Contains("起点位置") && innerlocs.Contains(p["起点位置"]))
                         {
                             StringPair n1 = new StringPair();
                             n1.Add("位置", p["起点位置"]);
@@ -223,7 +223,7 @@ namespace Wire
                             }
                             topoint.Add(n1);
                         }
-                        if (innerlocs.Contains(p["终点位置"]))
+                        if (p.Keys.Contains("终点位置") && innerlocs.Contains(p["终点位置"]))
                         {
                             StringPair n1 = new StringPair();
                             n1.Add("位置", p["终点位置"]);

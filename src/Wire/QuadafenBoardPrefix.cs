@@ -49,7 +49,7 @@ namespace Wire
                     // wins; with a single segment, both ends can add one.
                     if (this.boardContent.Count() > 1)
                     {
-                        if (poisits.Contains(line["起点位置"]))
+                        if (line.Keys.Contains("起点位置") && poisits.Contains(line["起点位置"]))
                         {
                             StringPair pair = new StringPair();
                             pair.Add("位置", line["起点位置"]);
@@ -88,7 +88,7 @@ namespace Wire
                             }
                             boards.Add(pair);
                         }
-                        else if (poisits.Contains(line["终点位置"]))
+                        else if (line.Keys.Contains("终点位置") && poisits.Contains(line["终点位置"]))
                         {
                             StringPair pair = new StringPair();
                             pair.Add("位置", line["终点位置"]);
@@ -127,7 +127,7 @@ namespace Wire
                     }//说明是多段线
                     else
                     {//单直线
-                        if (poisits.Contains(line["起点位置"]))
+                        if (line.Keys.Contains("起点位置") && poisits.Contains(line["起点位置"]))
                         {
                             StringPair pair = new StringPair();
                             pair.Add("位置", line["起点位置"]);
@@ -164,7 +164,7 @@ namespace Wire
                             boards.Add(pair);
                         }
 
-                        if (poisits.Contains(line["终点位置"]))
+                        if (line.Keys.Contains("终点位置") && poisits.Contains(line["终点位置"]))
                         {
                             StringPair pair = new StringPair();
                             pair.Add("位置", line["终点位置"]);

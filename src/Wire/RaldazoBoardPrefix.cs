@@ -54,7 +54,7 @@ namespace Wire
                     if(boardContent.Count()>1)
                     {
 
-                        if(listConn.Contains(item["起点位置"]))
+                        if(item.Keys.Contains("起点位置") && listConn.Contains(item["起点位置"]))
                         {
                             StringPair sp = new StringPair();
                             sp.Add("位置", item["起点位置"]);
@@ -91,7 +91,7 @@ namespace Wire
                             }
                             allConector.Add(sp);
                         }
-                        else if (listConn.Contains(item["终点位置"]))
+                        else if (item.Keys.Contains("终点位置") && listConn.Contains(item["终点位置"]))
                         {
                             StringPair sp = new StringPair();
                             sp.Add("位置", item["终点位置"]);
@@ -128,7 +128,7 @@ namespace Wire
                     }
                     else
                     {
-                        if(listConn.Contains(item["起点位置"]))
+                        if(item.Keys.Contains("起点位置") && listConn.Contains(item["起点位置"]))
                         {
                             StringPair sp = new StringPair();
                             sp.Add("位置", item["起点位置"]);
@@ -161,7 +161,7 @@ namespace Wire
                             }
                             allConector.Add(sp);
                         }
-                        if (listConn.Contains(item["终点位置"]))
+                        if (item.Keys.Contains("终点位置") && listConn.Contains(item["终点位置"]))
                         {
                             StringPair sp = new StringPair();
                             sp.Add("位置", item["终点位置"]);

@@ -57,7 +57,7 @@ namespace Wire
                     // wins if both match. A lone row can yield both ends.
                     if (boardContent.Count() > 1)
                     {
-                        if (Loc.Contains(p["起点位置"]))
+                        if (p.Keys.Contains("起点位置") && Loc.Contains(p["起点位置"]))
                         {
                             var temp = new StringPair();
                             temp.Add("位置", p["起点位置"]);
@@ -100,7 +100,7 @@ namespace Wire
                             }
                             result.Add(temp);
                         }
-                        else if (Loc.Contains(p["终点位置"]))
+                        else if (p.Keys.Contains("终点位置") && Loc.Contains(p["终点位置"]))
                         {
                             var temp = new StringPair();
                             temp.Add("位置", p["终点位置"]);
@@ -139,7 +139,7 @@ namespace Wire
                     }
                     else
                     {
-                        if (Loc.Contains(p["起点位置"]))
+                        if (p.Keys.Contains("起点位置") && Loc.Contains(p["起点位置"]))
                         {
                             var temp = new StringPair();
                             temp.Add("位置", p["起点位置"]);
@@ -175,7 +175,7 @@ namespace Wire
                             }
                             result.Add(temp);
                         }
-                        if (Loc.Contains(p["终点位置"]))
+                        if (p.Keys.Contains("终点位置") && Loc.Contains(p["终点位置"]))
                         {
                             var temp = new StringPair();
                             temp.Add("位置", p["终点位置"]);

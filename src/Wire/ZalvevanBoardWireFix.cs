@@ -131,8 +131,7 @@ namespace Wire
                         // yield both ends.
                         if (boardContent.Count() > 1)
                         {
-                            // 起点位置 is read without a key check, so every board row must carry it.
-                            if (travelPoses.Contains(info["起点位置"]))
+                            if (info.Keys.Contains("起点位置") && travelPoses.Contains(info["起点位置"]))
                             {
                                 StringPair start = new StringPair();
                                 start.Add("位置", info["起点位置"]);
@@ -170,7 +169,7 @@ namespace Wire
 
                                 workTable.Add(start);
                             }
-                            else if (travelPoses.Contains(info["终点位置"]))
+                            else if (info.Keys.Contains("终点位置") && travelPoses.Contains(info["终点位置"]))
                             {
                                 StringPair end = new StringPair();
                                 end.Add("位置", info["终点位置"]);
@@ -205,7 +204,7 @@ namespace Wire
                         {
                             // Both checks run here, so a row with both ends at connector positions
                             // adds two entries.
-                            if (travelPoses.Contains(info["起点位置"]))
+                            if (info.Keys.Contains("起点位置") && travelPoses.Contains(info["起点位置"]))
                             {
                                 StringPair start = new StringPair();
                                 start.Add("位置", info["起点位置"]);
@@ -235,7 +234,7 @@ namespace Wire
                                 workTable.Add(start);
                             }
 
-                            if (travelPoses.Contains(info["终点位置"]))
+                            if (info.Keys.Contains("终点位置") && travelPoses.Contains(info["终点位置"]))
                             {
                                 StringPair end = new StringPair();
                                 end.Add("位置", info["终点位置"]);

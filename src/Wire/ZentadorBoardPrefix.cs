@@ -121,7 +121,7 @@ namespace Wire
                     // start point is preferred. With a single row, both ends can yield an entry.
                     if (boardContent.Count() > 1)
                     {
-                        if (connCode.Contains(sp["起点位置"]))
+                        if (sp.Keys.Contains("起点位置") && connCode.Contains(sp["起点位置"]))
                         {
                             StringPair n = new StringPair();
                             n.Add("位置", sp["起点位置"]);
@@ -164,7 +164,7 @@ namespace Wire
 
                             common.Add(n);
                         }
-                        else if (connCode.Contains(sp["终点位置"]))
+                        else if (sp.Keys.Contains("终点位置") && connCode.Contains(sp["终点位置"]))
                         {
                             StringPair n = new StringPair();
                             n.Add("位置", sp["终点位置"]);
@@ -204,7 +204,7 @@ namespace Wire
                     }
                     else
                     {
-                        if (connCode.Contains(sp["起点位置"]))
+                        if (sp.Keys.Contains("起点位置") && connCode.Contains(sp["起点位置"]))
                         {
                             StringPair n = new StringPair();
                             n.Add("位置", sp["起点位置"]);
@@ -241,7 +241,7 @@ namespace Wire
 
                             common.Add(n);
                         }
-                        if (connCode.Contains(sp["终点位置"]))
+                        if (sp.Keys.Contains("终点位置") && connCode.Contains(sp["终点位置"]))
                         {
                             StringPair n = new StringPair();
                             n.Add("位置", sp["终点位置"]);

@@ -322,7 +322,7 @@ namespace Wire
                     // when both ends match. A lone board can contribute both ends.
                     if (this.boardContent.Count() > 1)
                     {
-                        if (packlist.Contains(board["起点位置"]))
+                        if (board.Keys.Contains("起点位置") && packlist.Contains(board["起点位置"]))
                         {
                             //四个方位
                             StringPair stt = new StringPair();
@@ -362,7 +362,7 @@ namespace Wire
                             }
                             resstb.Add(stt);
                         }
-                        else if (packlist.Contains(board["终点位置"]))
+                        else if (board.Keys.Contains("终点位置") && packlist.Contains(board["终点位置"]))
                         {
                             //四个方位
                             StringPair stt = new StringPair();
@@ -402,7 +402,7 @@ namespace Wire
                     }
                     else
                     {
-                        if (packlist.Contains(board["起点位置"]))
+                        if (board.Keys.Contains("起点位置") && packlist.Contains(board["起点位置"]))
                         {
                             //四个方位
                             StringPair stt = new StringPair();
@@ -439,7 +439,7 @@ namespace Wire
                             }
                             resstb.Add(stt);
                         }
-                        if (packlist.Contains(board["终点位置"]))
+                        if (board.Keys.Contains("终点位置") && packlist.Contains(board["终点位置"]))
                         {
                             //四个方位
                             StringPair stt = new StringPair();

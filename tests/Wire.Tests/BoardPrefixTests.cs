@@ -232,6 +232,11 @@ namespace Wire.Tests
             Assert.Contains("Circle (97,3) r=1", drawn);
             Assert.Contains("Polyline (95,-106)", drawn);
             Assert.Contains("Circle (97,-103) r=1", drawn);
+
+            // a second board line that starts at no position and names no end is passed over
+            db = Open(Board(100, 0, 200, 0), ",{ \"type\": \"Polyline\", \"handle\": \"310\", \"points\": [[200,0],[300,0]], \"xdata\": [[1001, \"zx-start-end\"], [1000, \"N9\"]] }");
+            Drawing.Run("sharp-gzyz", "all", "all");
+            Assert.Contains("Polyline (90,-3)", Drawn(db));
         }
 
         [Fact]
