@@ -612,13 +612,8 @@ namespace Wire
                     temptemp.Add(eachRow);//孔位短路组定义的地方
             }
             //–- 5  把已经配置好的短路组和尝试猜一猜的短路组接到一起处理 
-            StringTable newcont =
-                new StringTable();  //generate a blank one!
             // With no configured splices, the inferred ones alone make the groups.
-            if(temptemp.Count() > 0 || mCurrents.Count() > 0)
-            {
-                newcont = (temptemp + mCurrents);
-            }
+            StringTable newcont = temptemp + mCurrents;
 
             //–- 6  把线号有交集的短路点合并为短路组
             List<List<string>> shortGroups = new List<List<string>>();
